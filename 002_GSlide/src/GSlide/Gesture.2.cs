@@ -1,0 +1,12 @@
+namespace Gslide
+{
+    public class Gesture
+    {
+        public Gesture() { }
+
+        public int startX;
+        public int startY;
+        public int endX;
+        public int endY;
+    }
+}

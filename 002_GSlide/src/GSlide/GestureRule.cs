@@ -1,0 +1,21 @@
+/*
+ * Describes a named gesture zone: its rectangle, a relative flag, time bounds and handler name.
+ */
+using System.Drawing;
+
+namespace GSlide
+{
+	public class GestureRule
+	{
+		public string name;
+		public Rectangle rectangle;
+		public bool relative;
+		public int minTime;
+		public int maxTime;
+
+		public string eventHandler;
+		public GestureRule(int x, int y, int w, int h) {
+			rectangle = new Rectangle(x,y,w,h);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace Scroller
+{
+    public static class CacheManager
+    {
+        public static Hashtable registry = new Hashtable();
+    }
+}

@@ -1,0 +1,17 @@
+/*
+ * Starts the editor form with the command-line arguments and runs its message loop.
+ */
+using System;
+using System.Windows.Forms;
+
+namespace Notepad
+{
+    static class Program
+    {
+        [MTAThread]
+        static void Main(string[] args)
+        {
+            Application.Run(new Form1(args));
+        }
+    }
+}
