@@ -31,6 +31,7 @@ namespace GSplash
 			if (basePath.StartsWith("file:\\")) {
 				basePath = basePath.Substring(basePath.IndexOf("\\".ToCharArray()[0])+1);
 			} 
+			if (basePath.StartsWith("file:")) basePath = basePath.Substring(5);
 			
 			// Set image name by first command line parameter
 			try {
@@ -57,7 +58,7 @@ namespace GSplash
 			InitializeComponent();
 			
 			// Create Bitmap out of png 
-			Bitmap bmpBackGround = new Bitmap(basePath+"\\"+imageName);
+			Bitmap bmpBackGround = new Bitmap(Path.Combine(basePath, imageName));
 			
 			// Display it in the PictureBox
 			pictureBox1.Image = bmpBackGround;
