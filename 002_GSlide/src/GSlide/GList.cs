@@ -4,6 +4,7 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Media;
 using System.Runtime.InteropServices;
+using Scroller;
  
 namespace GSlide
 {

@@ -5,6 +5,7 @@
  */
 using System;
 using System.Runtime.InteropServices;
+using AlphaImageFactory;
 
 namespace GSlide
 {

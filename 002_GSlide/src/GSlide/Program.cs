@@ -5,6 +5,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Xml;
 using System.Collections;
+using AlphaImageFactory;
 
 namespace GSlide
 {
