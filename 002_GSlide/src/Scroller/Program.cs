@@ -43,6 +43,7 @@ namespace Scroller
             {
                 basePath = basePath.Substring(basePath.IndexOf(@"\".ToCharArray()[0]) + 1);
             }
+            if(basePath.StartsWith("file:")) basePath = basePath.Substring(5);
             
 		    contextList = new Hashtable();
 		    
@@ -152,7 +153,7 @@ namespace Scroller
 		                    ContextHandler.messageBackgroundImageName = valueString;
 		                    try
 		                    {
-		                        ContextHandler.messageBackgroundImage = new Bitmap(basePath + "\\Context\\" + context + "\\" + valueString);
+		                        ContextHandler.messageBackgroundImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
 		                    }
 		                    catch{}
 		                }
@@ -242,7 +243,7 @@ namespace Scroller
                         break;
                       
                     case "deletecallback":
-                        try{File.Delete(basePath + "\\actions\\actionsCallback.xml");}catch{}
+                        try{File.Delete(basePath + "\\actions\\ActionsCallback.xml");}catch{}
                         break;
                     case "settopbartext":
                         valueString = curAct.getParameter(0).paramValue.ToString();
@@ -261,7 +262,7 @@ namespace Scroller
                             ContextHandler.topBarImageName = valueString;
                             try
                             {
-                                ContextHandler.topBarImage = new Bitmap(basePath + "\\Context\\" + context + "\\" + valueString);
+                                ContextHandler.topBarImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
                                 currentScrollingPane.reDrawTopBar = true;
                             }
                             catch{}
@@ -276,7 +277,7 @@ namespace Scroller
                             ContextHandler.panelBackgroundImageName = valueString;
                             try
                             {
-                                ContextHandler.panelBackgroundImage = new Bitmap(basePath + "\\Context\\" + context + "\\" + valueString);
+                                ContextHandler.panelBackgroundImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
                             }
                             catch{}
                             refresh();
@@ -291,7 +292,7 @@ namespace Scroller
                             ContextHandler.defaultImageName = valueString;
                             try
                             {
-                                ContextHandler.defaultImage = new Bitmap(basePath + "\\Context\\" + context + "\\" + valueString);
+                                ContextHandler.defaultImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
                             }
                             catch
                             {
@@ -309,7 +310,7 @@ namespace Scroller
                             ContextHandler.folderImageName = valueString;
                             try
                             {
-                                ContextHandler.folderImage = new Bitmap(basePath + "\\Context\\" + context + "\\" + valueString);
+                                ContextHandler.folderImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
                             }
                             catch
                             {
@@ -327,7 +328,7 @@ namespace Scroller
                             ContextHandler.folderImageName = valueString;
                             try
                             {
-                                ContextHandler.folderImage = new Bitmap(basePath + "\\Context\\" + context + "\\" + valueString);
+                                ContextHandler.folderImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
                             }
                             catch
                             {
@@ -551,7 +552,7 @@ namespace Scroller
     		    MessageBox.Show("No ScriptEngine (to execute the action) is defined in the current context.");
 		    
 		    if(app.IndexOf("\\") < 0 && app.IndexOf("/") < 0)
-		        app = "\"" + basePath + "\\actions\\ScriptEngines\\" + app +"\"";
+		        app = basePath + "\\actions\\ScriptEngines\\" + app;
 		        
 		    if(args.IndexOf("\\") < 0 && args.IndexOf("/") < 0)
 		        if(ContextHandler.scriptPath != "")
