@@ -52,6 +52,7 @@ namespace GSlide
 			{
 				basePath = basePath.Substring(basePath.IndexOf(@"\".ToCharArray()[0]) + 1);
 			}
+			if (basePath.StartsWith("file:")) basePath = basePath.Substring(5);
 
 			contextList = new Hashtable();
 			
@@ -284,7 +285,7 @@ namespace GSlide
 								if (callbackValue.IndexOf("\\") >= 0 || callbackValue.IndexOf("/") >= 0) {
 									messageBackgroundImageName = callbackValue;
 								} else {
-									messageBackgroundImageName = basePath + @"\Context\" + context + @"\" + callbackValue;
+									messageBackgroundImageName = Path.Combine(basePath, "context", context, callbackValue);
 								}
 								try {
 									ContextHandler.messageBackgroundImage = new Bitmap(messageBackgroundImageName);
@@ -474,7 +475,7 @@ namespace GSlide
 							
 							if (callbackValue.Length > 2) {
 								ContextHandler.topBarImageName = callbackValue;
-								path = basePath + @"\Context\" + context + @"\" + callbackValue;
+								path = Path.Combine(basePath, "context", context, callbackValue);
 								
 								try {
 									ContextHandler.topBarImage = new Bitmap(path);
@@ -497,7 +498,7 @@ namespace GSlide
 							
 							if (callbackValue.Length > 2) {
 								ContextHandler.panelBackgroundImageName = callbackValue;
-								path = basePath + @"\Context\" + context + @"\" + callbackValue;
+								path = Path.Combine(basePath, "context", context, callbackValue);
 								
 								try {
 									ContextHandler.panelBackgroundImage = new Bitmap(path);
@@ -511,7 +512,7 @@ namespace GSlide
 							
 							if (callbackValue.Length > 2) {
 								ContextHandler.defaultItemIconName = callbackValue;
-								path = basePath + @"\Context\" + context + @"\" + callbackValue;
+								path = Path.Combine(basePath, "context", context, callbackValue);
 								
 								try {
 									ContextHandler.defaultImage = new Bitmap(path);
@@ -527,7 +528,7 @@ namespace GSlide
 							
 							if (callbackValue.Length > 2) {
 								ContextHandler.defaultContainerIconName = callbackValue;
-								path = basePath + @"\Context\" + context + @"\" + callbackValue;
+								path = Path.Combine(basePath, "context", context, callbackValue);
 								
 								try {
 									ContextHandler.containerImage = new Bitmap(path);
@@ -543,7 +544,7 @@ namespace GSlide
 							
 							if (callbackValue.Length > 2) {
 								ContextHandler.defaultContainerIconName = callbackValue;
-								path = basePath + @"\Context\" + context + @"\" + callbackValue;
+								path = Path.Combine(basePath, "context", context, callbackValue);
 								
 								try {
 									ContextHandler.containerImage = new Bitmap(path);
@@ -558,7 +559,7 @@ namespace GSlide
 							
 							if (callbackValue.Length > 2) {
 								ContextHandler.pauseImageName = callbackValue;
-								path = basePath + @"\Context\" + context + @"\" + callbackValue;
+								path = Path.Combine(basePath, "context", context, callbackValue);
 								
 								try {
 									ContextHandler.pauseImageObject = new Bitmap(path);
@@ -808,7 +809,7 @@ namespace GSlide
 		{
 			if (app.IndexOf(@"\") < 0 && app.IndexOf(@"/") < 0)
 			{
-				app = "\"" +  basePath + @"\actions\ScriptEngines\" + app + "\"";
+				app = basePath + @"\actions\ScriptEngines\" + app;
 			}
 
 			if (args.IndexOf(@"\") < 0 && args.IndexOf(@"/") < 0)

@@ -47,7 +47,7 @@ namespace GSlide
 				SolidBrush backgroundBrush = new SolidBrush(ContextHandler.topBarTextColorObject);
 				Font backgroundFont = new Font(ContextHandler.topBarFontFamily, ContextHandler.topBarFontSize, ContextHandler.topBarFontWeightObject);
 				
-				g.DrawString(ContextHandler.topBarText, backgroundFont, backgroundBrush, ContextHandler.topBarTextMarginTop, ContextHandler.topBarTextMarginLeft);
+				g.DrawString(ContextHandler.topBarText, backgroundFont, backgroundBrush, ContextHandler.topBarTextMarginLeft, ContextHandler.topBarTextMarginTop);
 				
 				backgroundBrush.Dispose();
 				backgroundFont.Dispose();
