@@ -1,0 +1,477 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using GSlide;
+using Xunit;
+
+namespace Suite.Tests
+{
+	/// <summary>Starts GSlide as its Main does, in a run folder of its own holding the shipped default context
+	/// and script engine of out/GSlide, a context "t" (the default's images, the test's elements), scripts that
+	/// log their name to ran, and a folder tree/ (a/, b/, f10.txt to f39.txt, skip.dat, open.sh).</summary>
+	static class Slide
+	{
+		public static string Dir, Tree;
+		const string Bar = "<showTopBar>true</showTopBar><topBarImageName>topbar.png</topBarImageName>";
+
+		public static GPane Start(string elements, string filter = "*.txt")
+		{
+			Dir = Run.Temp("gslide");
+			Tree = Path.Combine(Dir, "tree");
+			Directory.CreateDirectory(Path.Combine(Tree, "a", "deep"));
+			Directory.CreateDirectory(Path.Combine(Tree, "b"));
+			for (int i = 10; i < 40; i++) File.WriteAllText(Path.Combine(Tree, "f" + i + ".txt"), "");
+			File.WriteAllText(Path.Combine(Tree, "a", "in-a.txt"), "");
+			File.WriteAllText(Path.Combine(Tree, "skip.dat"), "");
+			File.WriteAllText(Path.Combine(Tree, "open.sh"), "#!/bin/sh\necho open >> \"" + Dir + "/ran\"\n");
+			Process.Start("chmod", "+x \"" + Path.Combine(Tree, "open.sh") + "\"").WaitForExit();
+			Copy(Path.Combine(Run.Dir, "GSlide", "context", "default"), Path.Combine(Dir, "context", "default"));
+			Copy(Path.Combine(Run.Dir, "GSlide", "context", "default"), Path.Combine(Dir, "context", "t"));
+			Copy(Path.Combine(Run.Dir, "GSlide", "actions", "ScriptEngines"), Path.Combine(Dir, "actions", "ScriptEngines"));
+			File.WriteAllText(Path.Combine(Dir, "context", "t", "context.xml"), "<context>" + Bar + elements + "</context>");
+			string sh = Path.Combine(Dir, "actions", "ScriptEngines", "sh");
+			Directory.CreateDirectory(sh);
+			foreach (string name in "start exit left dbl sweep hold bar face menu key err".Split(' '))
+				File.WriteAllText(Path.Combine(sh, name + ".sh"), "echo " + name + " >> \"" + Dir + "/ran\"\n");
+
+			Program.basePath = Dir;
+			Program.filter = filter;
+			Program.screenX = Screen.PrimaryScreen.Bounds.Width;
+			Program.screenY = Screen.PrimaryScreen.Bounds.Height;
+			Program.contextList = new Hashtable();
+			Program.directoryCache.Clear();
+			Program.directoryCache.Add(Tree);
+			Program.paused = true;
+			Program.loadContext("t");
+			string startDir = (ContextHandler.loadContextRootDir == "false") ? "" : (string)Program.directoryCache[0];
+			return new GPane(startDir);
+		}
+
+		static void Copy(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+		}
+
+		static void On(GPane p, string name, EventArgs e)
+		{
+			typeof(Control).GetMethod("On" + name, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(p, new object[] { e });
+		}
+
+		public static void Mouse(GPane p, string what, int x, int y) { On(p, "Mouse" + what, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
+		public static void Tap(GPane p, int row) { Mouse(p, "Down", 10, 32 + 40 * row + 5); Mouse(p, "Up", 10, 32 + 40 * row + 5); }
+		public static void DoubleClick(GPane p) { On(p, "DoubleClick", EventArgs.Empty); }
+		public static void Key(GPane p, Keys key) { On(p, "KeyDown", new KeyEventArgs(key)); }
+		public static string[] Names(GPane p) { return p.CurrentGList.gItems.Cast<GItem>().Select(i => i.name).ToArray(); }
+		public static string Actions(string file) { return Path.Combine(Dir, "actions", file); }
+		public static string State() { return File.ReadAllText(Actions("gslide.state.xml")); }
+
+		public static void Callback(GPane p, string calls)
+		{
+			File.WriteAllText(Actions("gslide.callback.xml"), "<?xml version=\"1.0\"?><methodCalls>" + calls + "</methodCalls>");
+			Key(p, Keys.Insert);
+		}
+
+		public static string Call(string method, params string[] values)
+		{
+			return "<methodCall><methodName>" + method + "</methodName><params>"
+				+ string.Concat(values.Select(v => "<param><value><string>" + v + "</string></value></param>")) + "</params></methodCall>";
+		}
+
+		/// <summary>Waits for the scripts (started as processes) to have logged name.</summary>
+		public static bool Ran(string name)
+		{
+			string log = Path.Combine(Dir, "ran");
+			for (int i = 0; i < 100; i++, Thread.Sleep(100))
+				if (File.Exists(log) && File.ReadAllText(log).Split('\n').Contains(name)) return true;
+			return false;
+		}
+	}
+
+	public class GSlideStartTests
+	{
+		[Fact]
+		public void StartListsFoldersThenMatchingFilesWritesStateAndRunsOnApplicationStart()
+		{
+			GPane p = Slide.Start("<onApplicationStart>start.sh</onApplicationStart>");
+			string[] names = Slide.Names(p);
+			Assert.Equal(new[] { "a", "b", "f10.txt", "f11.txt" }, names.Take(4));
+			Assert.Equal(32, names.Length);
+			Assert.Equal(32, ContextHandler.topBarHeight);
+			Assert.Contains("<currentFolder>" + Slide.Tree + "</currentFolder>", Slide.State());
+			Assert.True(Slide.Ran("start"));
+		}
+
+		[Fact]
+		public void StartedWithNoArgumentsLoadsTheDefaultContext()
+		{
+			Slide.Start("");
+			Program.contextList = new Hashtable();
+			Assert.True(Program.loadContext("default"));
+			Assert.Equal("GSlide", ContextHandler.topBarText);
+			Assert.Equal("ScriptEngine", ContextHandler.scriptEngine);
+			Assert.Equal(32, ContextHandler.topBarHeight);
+			Assert.Equal(32, ContextHandler.defaultImage.Width);
+		}
+	}
+
+	public class GSlideBrowseTests
+	{
+		[Fact]
+		public void DoubleClickOpensAFolderBackspaceComesBackHomeOpensTheRootEndReloads()
+		{
+			GPane p = Slide.Start("");
+			Slide.Tap(p, 0);
+			Slide.DoubleClick(p);
+			Assert.Equal(new[] { "deep", "in-a.txt" }, Slide.Names(p));
+			Slide.Key(p, Keys.Back);
+			Assert.Equal(32, Slide.Names(p).Length);
+			Assert.Equal(Slide.Tree, p.currentDirectoryPath);
+			Slide.Key(p, Keys.Home);
+			Assert.Equal("\\", p.currentDirectoryPath);
+			Slide.Key(p, Keys.End);
+			Assert.Equal("\\", p.currentDirectoryPath);
+			Assert.Contains("tmp", Slide.Names(p));
+		}
+	}
+
+	public class GSlideSelectTests
+	{
+		[Fact]
+		public void ATapOrTheDownKeySelectsARowAndTheStateFileFollows()
+		{
+			GPane p = Slide.Start("");
+			Slide.Tap(p, 2);
+			Assert.Contains("<path>" + Path.Combine(Slide.Tree, "f10.txt") + "</path>", Slide.State());
+			Slide.Key(p, Keys.Down);
+			Assert.Equal(3, p.CurrentGList.selection);
+			Assert.Contains("<path>" + Path.Combine(Slide.Tree, "f11.txt") + "</path>", Slide.State());
+		}
+
+		[Fact]
+		public void AnotherStateFormatIsWrittenInTheContextsSyntax()
+		{
+			GPane p = Slide.Start("<stateFormat>js</stateFormat><stateSyntax>var,gs,st,[],;</stateSyntax>");
+			Slide.Tap(p, 2);
+			string state = File.ReadAllText(Slide.Actions("gslide.state.js"));
+			Assert.Contains("var gs st[\"context\"]=\"t\";", state);
+			Assert.Contains("var gs st[\"name\"]=\"f10.txt\";", state);
+		}
+	}
+
+	public class GSlideScrollTests
+	{
+		[Fact]
+		public void DraggingALongListScrollsItAndItCoasts()
+		{
+			GPane p = Slide.Start("");
+			Slide.Mouse(p, "Down", 10, 400);
+			Slide.Mouse(p, "Move", 10, 300);
+			Slide.Mouse(p, "Move", 10, 220);
+			int dragged = p.CurrentGList.slidingY;
+			Assert.True(dragged > 0);
+			Slide.Mouse(p, "Up", 10, 220);
+			p.CurrentGList.ScreenUpdateTick();
+			Assert.True(p.CurrentGList.slidingY > dragged);
+		}
+	}
+
+	public class GSlideOpenTests
+	{
+		[Fact]
+		public void DoubleClickOnAFileStartsIt()
+		{
+			GPane p = Slide.Start("", "*.*");
+			Slide.Tap(p, Array.IndexOf(Slide.Names(p), "open.sh"));
+			Slide.DoubleClick(p);
+			Assert.True(Slide.Ran("open"));
+		}
+	}
+
+	public class GSlideMenuTests
+	{
+		[Fact]
+		public void TheLeftSoftKeyExitsOrRunsOnLeftMenuClick()
+		{
+			GPane p = Slide.Start("<onApplicationExit>exit.sh</onApplicationExit>");
+			p.Menu.MenuItems[0].PerformClick();
+			Assert.True(Slide.Ran("exit"));
+			p = Slide.Start("<onLeftMenuClick>left.sh</onLeftMenuClick>");
+			p.Menu.MenuItems[0].PerformClick();
+			Assert.True(Slide.Ran("left"));
+		}
+
+		[Fact]
+		public void RightMenuItemsRunTheirAction()
+		{
+			GPane p = Slide.Start("<rightMenuItems>[{\"name\":\"One\",\"action\":\"menu.sh\"}]</rightMenuItems>");
+			Assert.Equal("One", p.Menu.MenuItems[1].MenuItems[0].Text);
+			p.Menu.MenuItems[1].MenuItems[0].PerformClick();
+			Assert.True(Slide.Ran("menu"));
+		}
+	}
+
+	public class GSlideKeyTests
+	{
+		[Fact]
+		public void EscExitsSpacePausesDeleteEmptiesTabSavesListPng()
+		{
+			GPane p = Slide.Start("<onApplicationExit>exit.sh</onApplicationExit>");
+			string cwd = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = Slide.Dir;
+			try { Slide.Key(p, Keys.Tab); } finally { Environment.CurrentDirectory = cwd; }
+			Assert.True(File.Exists(Path.Combine(Slide.Dir, "list.png")));
+			Slide.Key(p, Keys.Space);
+			Assert.True(Program.paused);
+			Slide.Key(p, Keys.Space);
+			Assert.False(Program.paused);
+			Slide.Key(p, Keys.Delete);
+			Assert.Empty(p.CurrentGList.gItems);
+			Slide.Key(p, Keys.Escape);
+			Assert.True(Slide.Ran("exit"));
+		}
+
+		[Fact]
+		public void KeyCommandsRunAnActionOrAnInternalCommand()
+		{
+			GPane p = Slide.Start("<keyCommands>[{\"key\":\"112\",\"action\":\"key.sh\"},{\"key\":\"113\",\"action\":\"gslide.internal.togglemessage\"},"
+				+ "{\"key\":\"114\",\"action\":\"gslide.internal.pause\"}]</keyCommands>");
+			Slide.Key(p, Keys.F1);
+			Assert.True(Slide.Ran("key"));
+			Slide.Key(p, Keys.F2);
+			Assert.True(p.gMessage.showMessage);
+			Slide.Key(p, Keys.F3);
+			Assert.True(Program.paused);
+		}
+	}
+
+	public class GSlideEventTests
+	{
+		[Fact]
+		public void EventHandlersRunTheirActionsAfterTheStateIsWritten()
+		{
+			GPane p = Slide.Start("<onDoubleClick>dbl.sh</onDoubleClick><onSweepLeft>sweep.sh</onSweepLeft><onTapAndHold>hold.sh</onTapAndHold>"
+				+ "<onTopBarClick>bar.sh</onTopBarClick>");
+			Slide.Tap(p, 2);
+			Slide.DoubleClick(p);
+			Assert.True(Slide.Ran("dbl"));
+			Assert.Contains("f10.txt", Slide.State());
+			Slide.Mouse(p, "Down", 10, 200);
+			p.CurrentGList.clickTime = DateTime.Now.AddMilliseconds(-1500);
+			Slide.Mouse(p, "Up", 10, 200);
+			Assert.True(Slide.Ran("hold"));
+			Slide.Mouse(p, "Down", 400, 300);
+			Slide.Mouse(p, "Move", 380, 302);
+			Slide.Mouse(p, "Up", 40, 302);
+			Assert.True(Slide.Ran("sweep"));
+			Slide.Mouse(p, "Down", 100, 10);
+			Assert.True(Slide.Ran("bar"));
+		}
+
+		[Fact]
+		public void TouchFacesRunTheirOnClickActionWhenPressed()
+		{
+			GPane p = Slide.Start("<touchFaces>[{\"id\":\"f1\",\"marginLeft\":\"0\",\"marginTop\":\"400\",\"width\":\"100\",\"height\":\"100\","
+				+ "\"onClick\":\"face.sh\",\"onClickUp\":\"\"}]</touchFaces>");
+			Slide.Mouse(p, "Down", 150, 450);
+			Assert.Equal("", p.faceList.activeTouchFace);
+			Slide.Mouse(p, "Down", 50, 450);
+			Assert.True(Slide.Ran("face"));
+			Assert.Equal("f1", p.faceList.activeTouchFace);
+		}
+
+		[Fact]
+		public void AnActionThatCannotStartWritesTheErrorFileAndAFailedCallbackRunsOnError()
+		{
+			Slide.Start("<scriptEngine>missing</scriptEngine><onApplicationStart>start.sh</onApplicationStart>");
+			Assert.Contains("<name>faultString</name>", File.ReadAllText(Slide.Actions("gslide.error.xml")));
+			GPane p = Slide.Start("<onError>err.sh</onError>");
+			Slide.Key(p, Keys.Insert);
+			Assert.Contains("gslide.callback.xml", File.ReadAllText(Slide.Actions("gslide.error.xml")));
+			Assert.True(Slide.Ran("err"));
+		}
+	}
+
+	public class GSlideCallbackTests
+	{
+		[Fact]
+		public void InsertSavesTheStateAndAppliesTheCallbackFile()
+		{
+			GPane p = Slide.Start("");
+			Slide.Callback(p, Slide.Call("settopbartext", "From a script") + Slide.Call("changedirectory", Path.Combine(Slide.Tree, "a"))
+				+ Slide.Call("showmessage", "Hello", "5", "6") + Slide.Call("setbackgroundimage", "message.png")
+				+ Slide.Call("seteventhandler", "onSweepLeft", "other.sh", "ScriptEngine"));
+			Assert.True(File.Exists(Slide.Actions("gslide.state.save.xml")));
+			Assert.Equal("From a script", ContextHandler.topBarText);
+			Assert.Equal(new[] { "deep", "in-a.txt" }, Slide.Names(p));
+			Assert.Equal(Path.Combine(Slide.Tree, "a"), Program.directoryCache[Program.directoryCache.Count - 1]);
+			Assert.True(p.gMessage.showMessage);
+			Assert.Equal("Hello", p.gMessage.message);
+			Assert.Equal(240, ContextHandler.panelBackgroundImage.Width);
+			Assert.Equal("other.sh", ContextHandler.onSweepLeft);
+		}
+
+		[Fact]
+		public void LoadFromJsonFillsTheListAndSetSelectedItemSelects()
+		{
+			GPane p = Slide.Start("");
+			Slide.Callback(p, Slide.Call("loadfromjson", "{items:[{\"name\":\"one\",\"path\":\"/p/1\"},{\"name\":\"two\",\"path\":\"/p/2\"},{\"name\":\"three\",\"path\":\"/p/3\"}]}"));
+			Assert.Equal(new[] { "one", "two", "three" }, Slide.Names(p));
+			Slide.Callback(p, Slide.Call("setselecteditem", "2"));
+			Assert.Equal(2, p.CurrentGList.selection);
+			Assert.Contains("<path>/p/3</path>", Slide.State());
+		}
+
+		[Fact]
+		public void ACallbackNamingAMissingImageLeavesTheImage()
+		{
+			GPane p = Slide.Start("<panelBackgroundImageName>select.png</panelBackgroundImageName><pauseImageName>pause.png</pauseImageName>");
+			Bitmap background = ContextHandler.panelBackgroundImage, pause = ContextHandler.pauseImageObject;
+			Slide.Callback(p, Slide.Call("setbackgroundimage", "missing.png") + Slide.Call("setpauseimage", "missing.png"));
+			Assert.Same(background, ContextHandler.panelBackgroundImage);
+			Assert.Same(pause, ContextHandler.pauseImageObject);
+		}
+
+		[Fact]
+		public void HandleCallbackAppliesEachSetting()
+		{
+			GPane p = Slide.Start("");
+			Slide.Callback(p, Slide.Call("setrowheight", "50") + Slide.Call("setbordercolor", "#FF0000") + Slide.Call("sethideicons", "true")
+				+ Slide.Call("setincludeitembody", "true") + Slide.Call("setdisablescrolling", "true") + Slide.Call("setdisableselection", "true")
+				+ Slide.Call("setfilter", "*.dat") + Slide.Call("loadmenuitems", "[{\"name\":\"M\",\"action\":\"menu.sh\"}]")
+				+ Slide.Call("loadtouchfaces", "[{\"id\":\"z\",\"marginLeft\":\"0\",\"marginTop\":\"0\",\"width\":\"9\",\"height\":\"9\",\"onClick\":\"\",\"onClickUp\":\"\"}]")
+				+ Slide.Call("hidemessage", "") + Slide.Call("getitemindexlist", "") + Slide.Call("setpauseimage", "folder.png")
+				+ Slide.Call("deletecallback", ""));
+			Assert.Equal(50, ContextHandler.rowHeight);
+			Assert.Equal(Color.FromArgb(255, 0, 0), ContextHandler.borderColorObject);
+			Assert.Equal("true true true true", string.Join(" ", ContextHandler.hideItemIcons, ContextHandler.includeItemBody,
+				ContextHandler.disableScrolling, ContextHandler.disableSelection));
+			Assert.Equal("*.dat", Program.filter);
+			Assert.Equal("M", p.Menu.MenuItems[1].MenuItems[0].Text);
+			Assert.True(p.faceList.faceList.Contains("z"));
+			Assert.False(p.gMessage.showMessage);
+			Assert.Contains("\"key\":\"f\"", File.ReadAllText(Slide.Actions("gslide.state.itemindex.xml")));
+			Assert.Equal("folder.png", ContextHandler.pauseImageName);
+			Assert.Equal(32, ContextHandler.pauseImageObject.Width);
+			Assert.False(File.Exists(Slide.Actions("gslide.callback.xml")));
+		}
+
+		[Fact]
+		public void HistoryAndContextCallbacksReplaceTheHistory()
+		{
+			GPane p = Slide.Start("");
+			Slide.Callback(p, Slide.Call("loadhistory", "/x;/y;"));
+			Assert.Equal(new[] { "/x", "/y" }, Program.directoryCache.Cast<string>());
+			Slide.Callback(p, Slide.Call("changecontext", "default", Path.Combine(Slide.Tree, "b"), "true"));
+			Assert.Equal("default", Program.context);
+			Assert.Equal("GSlide", ContextHandler.topBarText);
+			Assert.Equal(Path.Combine(Slide.Tree, "b"), p.currentDirectoryPath);
+			Assert.Equal(Path.Combine(Slide.Tree, "b"), Program.directoryCache[0]);
+		}
+
+		[Fact]
+		public void ReadCallBackMakesOneCallPerMethodCallWithItsParameters()
+		{
+			Slide.Start("");
+			File.WriteAllText(Slide.Actions("gslide.callback.xml"), "<?xml version=\"1.0\"?><methodCalls>" + Slide.Call("showmessage", "Hi", "")
+				+ "<methodCall><methodName>setrowheight</methodName><params><param><value><int>30</int></value></param></params></methodCall>"
+				+ Slide.Call("showmessage", "Again") + "</methodCalls>");
+			Program.callbackList.Clear();
+			Assert.True(Program.readCallBack());
+			Assert.Equal(3, Program.callbackList.Count);
+			ActionCallback first = (ActionCallback)Program.callbackList["showmessage0"];
+			Assert.Equal(new[] { "Hi", "null" }, first.parameters.Cast<Parameter>().Select(x => x.paramValue));
+			Assert.Equal("30", ((ActionCallback)Program.callbackList["setrowheight1"]).getParameter(0).paramValue);
+			Assert.Equal("Again", ((ActionCallback)Program.callbackList["showmessage2"]).getParameter(0).paramValue);
+		}
+	}
+
+	public class GSlideRuleTests
+	{
+		[Fact]
+		public void InitGivesWorkingDefaultsForAbsentElements()
+		{
+			Slide.Start("");
+			Program.contextList = new Hashtable();
+			ContextHandler.Init();
+			Assert.Equal("xml", ContextHandler.stateFormat);
+			Assert.Equal("ScriptEngine", ContextHandler.scriptEngine);
+			Assert.Equal(40, ContextHandler.rowHeight);
+			Assert.Equal("false", ContextHandler.showTopBar);
+			Assert.Equal(0, ContextHandler.topBarHeight);
+			Assert.Equal(1, ContextHandler.topBarImage.Height);
+			Assert.Null(ContextHandler.itemSelectImage);
+			Assert.Empty(ContextHandler.rightMenuItems);
+			Assert.Equal(FontStyle.Regular, ContextHandler.itemFontWeight);
+			Assert.Equal(Color.White.ToArgb(), ContextHandler.panelBackgroundColorObject.ToArgb());
+		}
+
+		[Fact]
+		public void InitReadsEachKindOfElement()
+		{
+			Slide.Start("");
+			Directory.CreateDirectory(Path.Combine(Slide.Dir, "context", "t", "icons"));
+			File.Copy(Path.Combine(Slide.Dir, "context", "t", "item.png"), Path.Combine(Slide.Dir, "context", "t", "icons", "Folder.Music.png"));
+			Program.contextList = new Hashtable { { "rowHeight", "55" }, { "itemTextColor", "#102030" }, { "itemFontWeight", "bold" },
+				{ "selectImageAlphaLevel", "77" }, { "minSweepX", "0.25" }, { "showTopBar", "true" }, { "topBarImageName", "topbar.png" },
+				{ "rightMenuItems", "[{\"name\":\"A\",\"action\":\"a.sh\"},{\"name\":\"B\",\"action\":\"b.sh\"}]" },
+				{ "keyCommands", "[{\"key\":\"112\",\"action\":\"f1.sh\"}]" }, { "itemSelectImageName", "missing.png" } };
+			ContextHandler.Init();
+			Assert.Equal(55, ContextHandler.rowHeight);
+			Assert.Equal(Color.FromArgb(16, 32, 48), ContextHandler.itemTextColorObject);
+			Assert.Equal(FontStyle.Bold, ContextHandler.itemFontWeight);
+			Assert.Equal(77, ContextHandler.selectImageAlphaLevel);
+			Assert.Equal(0.25, ContextHandler.minSweepX);
+			Assert.Equal(32, ContextHandler.topBarHeight);
+			Assert.Equal("b.sh", ((Hashtable)ContextHandler.rightMenuItems[1])["action"]);
+			Assert.Equal("f1.sh", ContextHandler.keyCommandList["112"]);
+			Assert.Null(ContextHandler.itemSelectImage);
+			Assert.True(ContextHandler.iconList.Contains("folder.music"));
+		}
+
+		[Theory]
+		[InlineData("#FF8000", 255, 128, 0)]
+		[InlineData("#ff8000", 255, 128, 0)]
+		[InlineData("FF8000", 255, 255, 255)]
+		[InlineData("", 255, 255, 255)]
+		[InlineData("#GG8000", 0, 128, 0)]
+		public void HexToColorReadsHashRrGgBb(string hex, int r, int g, int b)
+		{
+			Color c = Program.HexToColor(hex);
+			Assert.Equal(new[] { r, g, b }, new int[] { c.R, c.G, c.B });
+		}
+
+		[Fact]
+		public void JSONtoHashMakesOneTableOfNamesAndValuesPerObject()
+		{
+			ArrayList list = Program.JSONtoHash("[{\"name\":\"A\",\"action\":\"a.sh\"},{\"name\":\"B\",\"action\":\"\"}]");
+			Assert.Equal(2, list.Count);
+			Assert.Equal("a.sh", ((Hashtable)list[0])["action"]);
+			Assert.Equal("B", ((Hashtable)list[1])["name"]);
+			Assert.Equal("", ((Hashtable)list[1])["action"]);
+		}
+
+		[Fact]
+		public void ChangeDirectoryKeepsAHistoryThatAnEmptyPathWalksBack()
+		{
+			GPane p = Slide.Start("");
+			string a = Path.Combine(Slide.Tree, "a"), deep = Path.Combine(a, "deep");
+			Assert.True(Program.changeDirectory(a));
+			Assert.True(Program.changeDirectory(deep));
+			Assert.True(Program.changeDirectory(deep));
+			Assert.Equal(new[] { Slide.Tree, a, deep }, Program.directoryCache.Cast<string>());
+			Assert.True(p.changeDirectory(""));
+			Assert.Equal(new[] { Slide.Tree, a }, Program.directoryCache.Cast<string>());
+			Assert.Equal(new[] { "deep", "in-a.txt" }, Slide.Names(p));
+			Assert.True(p.changeDirectory(""));
+			Assert.False(p.changeDirectory(""));
+			Assert.False(Program.changeDirectory(" "));
+		}
+	}
+}
