@@ -1,0 +1,254 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Scroller;
+using Xunit;
+
+namespace Suite.Tests
+{
+	/// <summary>Starts Scroller as its Main does, in a run folder of its own holding the shared default
+	/// context and script engine of out/GSlide, a context "t" of the test's elements and a folder tree/.</summary>
+	static class Scroll
+	{
+		public static string Base(string elements)
+		{
+			string dir = Run.Temp("scroller"), tree = Path.Combine(dir, "tree");
+			Directory.CreateDirectory(Path.Combine(tree, "a", "deep"));
+			Directory.CreateDirectory(Path.Combine(tree, "b"));
+			for (int i = 10; i < 40; i++) File.WriteAllText(Path.Combine(tree, "f" + i + ".txt"), "");
+			File.WriteAllText(Path.Combine(tree, "a", "in-a.txt"), "");
+			Copy(Path.Combine(Run.Dir, "GSlide", "context", "default"), Path.Combine(dir, "context", "default"));
+			Copy(Path.Combine(Run.Dir, "GSlide", "actions", "ScriptEngines"), Path.Combine(dir, "actions", "ScriptEngines"));
+			Directory.CreateDirectory(Path.Combine(dir, "context", "t"));
+			File.WriteAllText(Path.Combine(dir, "context", "t", "context.xml"), "<context>" + elements + "</context>");
+			Directory.CreateDirectory(Path.Combine(dir, "actions", "ScriptEngines", "sh"));
+			foreach (string name in "start exit open sweep hold bar hello_there".Split(' '))
+				File.WriteAllText(Path.Combine(dir, "actions", "ScriptEngines", "sh", name + ".sh"), "echo " + name + " >> \"" + dir + "/ran\"\n");
+			return dir;
+		}
+
+		static void Copy(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+		}
+
+		public static ScrollingPane Start(string dir, string context)
+		{
+			Program.basePath = dir;
+			Program.filter = "*.*";
+			Program.screenX = Screen.PrimaryScreen.Bounds.Width;
+			Program.screenY = Screen.PrimaryScreen.Bounds.Height;
+			Program.contextList = new Hashtable();
+			Program.directoryCache.Clear();
+			Program.directoryCache.Add(Path.Combine(dir, "tree"));
+			Program.paused = false;
+			GMessage.showMessage = false;
+			Program.loadContext(context);
+			return new ScrollingPane((string)Program.directoryCache[0]);
+		}
+
+		public static void Call(ScrollingPane pane, string handler, EventArgs e)
+		{
+			typeof(ScrollingPane).GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(pane, new object[] { pane, e });
+		}
+
+		public static MouseEventArgs At(int x, int y) { return new MouseEventArgs(MouseButtons.Left, 1, x, y, 0); }
+
+		/// <summary>The window's y of a list row, under the top bar.</summary>
+		public static int Row(int row) { return ContextHandler.topBarImage.Height + row * ContextHandler.itemHeight + ContextHandler.itemHeight / 2; }
+
+		public static void Tap(ScrollingPane pane, int row)
+		{
+			Call(pane, "ScrollingPane_MouseDown", At(20, Row(row)));
+			Call(pane, "ScrollingPane_MouseUp", At(20, Row(row)));
+		}
+
+		public static void Key(ScrollingPane pane, Keys key) { pane.ScrollingPane_OnKeyPress(pane, new KeyEventArgs(key)); }
+
+		public static string[] Names(ScrollingPane pane) { return pane.CurrentKList.kitems.Cast<KItem>().Select(i => i.name).ToArray(); }
+
+		public static string State(string dir, string file = "GSlideState.xml") { return File.ReadAllText(Path.Combine(dir, "actions", file)); }
+
+		/// <summary>The scripts that ran (each writes its name), once `expected` of them have.</summary>
+		public static string Ran(string dir, int expected)
+		{
+			string file = Path.Combine(dir, "ran");
+			for (int i = 0; i < 50 && (!File.Exists(file) || File.ReadAllLines(file).Length < expected); i++) Thread.Sleep(100);
+			return File.Exists(file) ? File.ReadAllText(file).Replace("\n", " ").Trim() : "";
+		}
+
+		public const string Scripts = "<scriptEngine>ScriptEngine</scriptEngine><defaultScriptExt>sh</defaultScriptExt>";
+	}
+
+	public class ScrollerStartTests
+	{
+		[Fact]
+		public void WithTheSharedDefaultContextListsFoldersThenFilesUnderTheTopBar()
+		{
+			string dir = Scroll.Base("");
+			ScrollingPane pane = Scroll.Start(dir, "default");
+
+			Assert.Equal(new[] { "a", "b", "f10.txt", "f11.txt" }, Scroll.Names(pane).Take(4));
+			Assert.True(ContextHandler.topBarImage.Height > 1 && ContextHandler.itemSelectImage != null);
+			Assert.Contains("<path>" + Path.Combine(dir, "tree", "a") + "</path>", Scroll.State(dir));
+		}
+	}
+
+	public class ScrollerBrowseTests
+	{
+		[Fact]
+		public void DoubleClickOpensAFolderBackspaceGoesBackEndReloadsHomeOpensTheRoot()
+		{
+			string dir = Scroll.Base("");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+
+			Scroll.Tap(pane, 0);
+			Scroll.Call(pane, "ScrollingPane_DoubleClick", EventArgs.Empty);
+			Assert.Equal(new[] { "deep", "in-a.txt" }, Scroll.Names(pane));
+			Scroll.Key(pane, Keys.Back);
+			Assert.Equal(Path.Combine(dir, "tree"), pane.currentDirectoryPath);
+			Assert.Equal(32, Scroll.Names(pane).Length);
+			File.WriteAllText(Path.Combine(dir, "tree", "new.txt"), "");
+			Scroll.Key(pane, Keys.End);
+			Assert.Contains("new.txt", Scroll.Names(pane));
+			Scroll.Key(pane, Keys.Home);
+			Assert.Equal("\\", pane.currentDirectoryPath);
+			Assert.Contains("tmp", Scroll.Names(pane));
+		}
+	}
+
+	public class ScrollerSelectTests
+	{
+		[Theory]
+		[InlineData("true", "GSlideState.xml", "<name>b</name>")]
+		[InlineData("false", "GSlideState.js", "\"path\":\"")]
+		public void ATapWritesTheItemAndTheStateInTheOutputFormat(string outputAsXML, string file, string expected)
+		{
+			string dir = Scroll.Base("<outputAsXML>" + outputAsXML + "</outputAsXML>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+
+			Scroll.Tap(pane, 1);
+			Assert.Equal(1, pane.CurrentKList.selection);
+			Assert.Contains(expected, Scroll.State(dir, file));
+			Assert.Contains(Path.Combine(dir, "tree", "b").Replace("\\", "\\\\"), Scroll.State(dir, file));
+		}
+	}
+
+	public class ScrollerScrollTests
+	{
+		[Fact]
+		public void DraggingALongListUpScrollsItAndItCoasts()
+		{
+			ScrollingPane pane = Scroll.Start(Scroll.Base(""), "t");
+			KList list = pane.CurrentKList;
+
+			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(100, 400));
+			for (int y = 380; y >= 200; y -= 30) Scroll.Call(pane, "ScrollingPane_MouseMove", Scroll.At(100, y));
+			int dragged = list.slidingY;
+			Scroll.Call(pane, "ScrollingPane_MouseUp", Scroll.At(100, 200));
+			Assert.True(dragged > 100);
+			Assert.True(list.ScreenUpdateTick());
+			Assert.True(list.slidingY > dragged);
+		}
+	}
+
+	public class ScrollerOpenTests
+	{
+		[Fact]
+		public void DoubleClickOnAFileRunsOnDoubleClick()
+		{
+			string dir = Scroll.Base(Scroll.Scripts + "<onDoubleClick>open.sh</onDoubleClick>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+
+			Scroll.Tap(pane, 2);
+			Scroll.Call(pane, "ScrollingPane_DoubleClick", EventArgs.Empty);
+			Assert.Equal("open", Scroll.Ran(dir, 1));
+			Assert.Contains("<name>f10.txt</name>", Scroll.State(dir));
+		}
+	}
+
+	public class ScrollerEventTests
+	{
+		[Fact]
+		public void StartTopBarClickSweepAndTapAndHoldRunTheirActionsThroughTheScriptEngine()
+		{
+			string dir = Scroll.Base(Scroll.Scripts + "<onApplicationStart>start.sh</onApplicationStart><onTopBarClick>bar.sh</onTopBarClick>"
+				+ "<onSweepLeft>sweep.sh</onSweepLeft><onTapAndHold>hold.sh</onTapAndHold>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			Assert.Equal("start", Scroll.Ran(dir, 1));
+
+			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(100, 0));
+			Assert.Equal("start bar", Scroll.Ran(dir, 2));
+			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(400, Scroll.Row(3)));
+			Scroll.Call(pane, "ScrollingPane_MouseMove", Scroll.At(250, Scroll.Row(3)));
+			Scroll.Call(pane, "ScrollingPane_MouseUp", Scroll.At(100, Scroll.Row(3)));
+			Assert.Equal("start bar sweep", Scroll.Ran(dir, 3));
+			pane.CurrentKList.MouseDown(Scroll.At(100, Scroll.Row(4)));
+			pane.CurrentKList.clickTime = DateTime.Now.AddSeconds(-1.5);
+			pane.CurrentKList.MouseUp(Scroll.At(100, Scroll.Row(4)));
+			Assert.Equal("start bar sweep hold", Scroll.Ran(dir, 4));
+		}
+	}
+
+	public class ScrollerCallbackTests
+	{
+		[Fact]
+		public void InsertSavesTheStateAndAppliesActionsCallback()
+		{
+			string dir = Scroll.Base("");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			File.WriteAllText(Path.Combine(dir, "actions", "ActionsCallback.xml"), "<methodCalls>"
+				+ Call("settopbartext", "New title") + Call("changedirectory", Path.Combine(dir, "tree", "a")) + "</methodCalls>");
+
+			Scroll.Key(pane, Keys.Insert);
+			Assert.Equal("New title", ContextHandler.topBarText);
+			Assert.Equal(new[] { "deep", "in-a.txt" }, Scroll.Names(pane));
+			Assert.Contains("<currentFolder>" + Path.Combine(dir, "tree") + "</currentFolder>", Scroll.State(dir, "GSlideState_Save.xml"));
+		}
+
+		public static string Call(string method, params string[] values)
+		{
+			return "<methodCall><methodName>" + method + "</methodName><params>"
+				+ string.Concat(values.Select(v => "<param><value><string>" + v + "</string></value></param>")) + "</params></methodCall>";
+		}
+	}
+
+	public class ScrollerMenuTests
+	{
+		[Fact]
+		public void TheRightMenuHoldsTheRegisteredActionsAndRunsThemTheLeftSoftKeyExits()
+		{
+			string dir = Scroll.Base(Scroll.Scripts + "<registeredActions>hello there</registeredActions><onApplicationExit>exit.sh</onApplicationExit>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			MenuItem item = pane.Menu.MenuItems[1].MenuItems[0];
+
+			Assert.Equal("hello there", item.Text);
+			pane.menuItem2_Click(item, EventArgs.Empty);
+			Assert.Equal("hello_there", Scroll.Ran(dir, 1));
+			Scroll.Call(pane, "menuItem1_Click", EventArgs.Empty);
+			Assert.Equal("hello_there exit", Scroll.Ran(dir, 2));
+		}
+	}
+
+	public class ScrollerKeyTests
+	{
+		[Fact]
+		public void EscHidesTheWindowSpaceAndPausePauseAndResume()
+		{
+			ScrollingPane pane = Scroll.Start(Scroll.Base(""), "t");
+			pane.Show();
+
+			Scroll.Key(pane, Keys.Space);
+			Assert.True(Program.paused);
+			Scroll.Key(pane, Keys.Pause);
+			Assert.False(Program.paused);
+			Scroll.Key(pane, Keys.Escape);
+			Assert.False(pane.Visible);
+		}
+	}
+}
