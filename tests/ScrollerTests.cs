@@ -251,4 +251,105 @@ namespace Suite.Tests
 			Assert.False(pane.Visible);
 		}
 	}
+
+	public class ScrollerContextTests
+	{
+		[Fact]
+		public void WithNoElementsTheDefaultsShowSelectAndScrollWithPlaceholderImages()
+		{
+			Scroll.Start(Scroll.Base(""), "t");
+
+			Assert.Equal(new[] { "true", "true", "false", "false", "sh", "ScriptEngine" }, new[] { ContextHandler.showTopBar, ContextHandler.outputAsXML,
+				ContextHandler.disableSelection, ContextHandler.hideIcons, ContextHandler.defaultScriptExt, ContextHandler.scriptEngine });
+			Assert.Equal(1, ContextHandler.topBarImage.Height);
+			Assert.Equal(1, ContextHandler.messageBackgroundImage.Width);
+			Assert.Null(ContextHandler.itemSelectImage);
+		}
+
+		[Fact]
+		public void SettingsSharedWithGSlideAreReadFromItsElementsAndIconsFromIconPath()
+		{
+			string dir = Scroll.Base("<rowHeight>50</rowHeight><itemFontFamily>Serif</itemFontFamily><itemFontWeight>bold</itemFontWeight>"
+				+ "<hideItemIcons>true</hideItemIcons><rowBorderColor>#FF0000</rowBorderColor><messageDefaultText>hi</messageDefaultText>"
+				+ "<defaultContainerIconName>../default/folder.png</defaultContainerIconName><iconPath>../default</iconPath><minSweepX>0.5</minSweepX>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+
+			Assert.Equal(50, ContextHandler.itemHeight);
+			Assert.Equal("Serif", ContextHandler.fontFamily);
+			Assert.Equal(System.Drawing.FontStyle.Bold, ContextHandler.fontWeight);
+			Assert.Equal("true", ContextHandler.hideIcons);
+			Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0), ContextHandler.borderColorObject);
+			Assert.Equal("#FF0000", ContextHandler.borderColor);
+			Assert.Equal("hi", ContextHandler.messageText);
+			Assert.Equal(32, ContextHandler.folderImage.Width);
+			Assert.True(ContextHandler.iconList.ContainsKey("folder"));
+			Assert.Equal(0.5, ContextHandler.minSweepX);
+			Assert.Equal(1, (Scroll.Row(1) - 1) / 50);
+		}
+	}
+
+	public class ScrollerActionRuleTests
+	{
+		[Fact]
+		public void AContainerDoubleClickRunsOnContainerDoubleClickWhenItNamesAScript()
+		{
+			string dir = Scroll.Base(Scroll.Scripts + "<onContainerDoubleClick>open.sh</onContainerDoubleClick>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+
+			Scroll.Tap(pane, 0);
+			Scroll.Call(pane, "ScrollingPane_DoubleClick", EventArgs.Empty);
+			Assert.Equal("open", Scroll.Ran(dir, 1));
+			Assert.Equal(Path.Combine(dir, "tree"), pane.currentDirectoryPath);
+		}
+
+		[Fact]
+		public void WithAScriptPathTheScriptIsTakenFromThatFolderUnderTheBasePath()
+		{
+			string dir = Scroll.Base(Scroll.Scripts + "<scriptPath>scripts\\</scriptPath><onApplicationStart>mine.sh</onApplicationStart>");
+			Directory.CreateDirectory(Path.Combine(dir, "scripts"));
+			File.WriteAllText(Path.Combine(dir, "scripts", "mine.sh"), "echo mine >> \"" + dir + "/ran\"\n");
+
+			Scroll.Start(dir, "t");
+			Assert.Equal("mine", Scroll.Ran(dir, 1));
+		}
+	}
+
+	public class ScrollerCallbackRuleTests
+	{
+		static void Apply(string dir, ScrollingPane pane, string calls)
+		{
+			File.WriteAllText(Path.Combine(dir, "actions", "ActionsCallback.xml"), "<methodCalls>" + calls + "</methodCalls>");
+			Scroll.Key(pane, Keys.Insert);
+		}
+
+		[Fact]
+		public void ImagesAreLoadedFromTheContextFolderAndAMissingOneLeavesTheFormer()
+		{
+			string dir = Scroll.Base("<defaultItemIconName>../default/item.png</defaultItemIconName>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			File.Copy(Path.Combine(dir, "context", "default", "topbar.png"), Path.Combine(dir, "context", "t", "bar.png"));
+
+			Apply(dir, pane, ScrollerCallbackTests.Call("settopbarimage", "bar.png") + ScrollerCallbackTests.Call("setdefaultitemimage", "missing.png"));
+			Assert.Equal(32, ContextHandler.topBarImage.Height);
+			Assert.Equal("../default/item.png", ContextHandler.defaultImageName);
+		}
+
+		[Fact]
+		public void JsonItemsRowHeightHandlersAndMessagesTakeEffectAndDeleteCallbackRemovesTheFile()
+		{
+			string dir = Scroll.Base("");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+
+			Apply(dir, pane, ScrollerCallbackTests.Call("loadfromjson", "{items:[{\"name\":\"one\",\"body\":\"1\"},{\"name\":\"two\",\"path\":\"/t\"}]}")
+				+ "<methodCall><methodName>setrowheight</methodName><params><param><value><int>60</int></value></param></params></methodCall>"
+				+ ScrollerCallbackTests.Call("seteventhandler", "onSweepLeft", "left.sh", "") + ScrollerCallbackTests.Call("showmessage", "Hello")
+				+ ScrollerCallbackTests.Call("deletecallback"));
+			Assert.Equal(new[] { "one", "two" }, Scroll.Names(pane));
+			Assert.Equal("/t", ((KItem)pane.CurrentKList.kitems[1]).path);
+			Assert.Equal(60, ContextHandler.itemHeight);
+			Assert.Equal("left.sh", ContextHandler.onSweepLeft);
+			Assert.True(GMessage.showMessage && GMessage.message == "Hello");
+			Assert.False(File.Exists(Path.Combine(dir, "actions", "ActionsCallback.xml")));
+		}
+	}
 }
