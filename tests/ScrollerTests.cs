@@ -155,6 +155,17 @@ namespace Suite.Tests
 			Assert.True(list.ScreenUpdateTick());
 			Assert.True(list.slidingY > dragged);
 		}
+
+		[Fact]
+		public void AListShorterThanTheScreenStaysAtTheTopWhileTheTimerTicks()
+		{
+			string dir = Scroll.Base("");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+
+			pane.changeDirectory(Path.Combine(dir, "tree", "a"));
+			pane.CurrentKList.ScreenUpdateTick();
+			Assert.Equal(0, pane.CurrentKList.slidingY);
+		}
 	}
 
 	public class ScrollerOpenTests

@@ -825,8 +825,8 @@ namespace Scroller
 			slidingY = slidingY + veloc;
 			// Same clamp as MouseMove, so coasting stops at either end of the content; veloc
 			// itself is unchanged here, so the caller keeps repainting while it is non-zero.
-			if (slidingY < 0){ slidingY = 0; }
 			if (slidingY > totalItemHeight + (itemHeight*3) - height){ slidingY = totalItemHeight + (itemHeight*3) - height; }
+			if (slidingY < 0){ slidingY = 0; }
 
 			if (veloc!= 0) {return true;}
 			return false;
