@@ -55,6 +55,8 @@ namespace Notepad
             // Passing true loads the saved font and zoom rather than storing them, and it runs
             // after any file has been opened.
             SyncSettings(true);
+            // The device shows the form full screen, which resizes it; here it keeps its first size.
+            repositionOnResize();
         }
 
         #region COMPONENTS
@@ -143,7 +145,7 @@ namespace Notepad
         /// </summary>
         void setZoom(float Size)
         {
-            textBox1.Font = new Font(textBox1.Font.Name, Size, textBox1.Font.Style);
+            textBox1.Font = new Font(textBox1.Font.OriginalFontName, Size, textBox1.Font.Style);
             menuItemZoom_p50.Checked = (Size == 5F);
             menuItemZoom_p75.Checked = (Size == 7F);
             menuItemZoomNormal.Checked = (Size == 9F);
@@ -161,7 +163,7 @@ namespace Notepad
         {
             positionControls();            
             int i1 = (panel1.Visible) ? panel1.Height : 0;
-            int t1 = (inputPanel1.Enabled) ? inputPanel1.VisibleDesktop.Height : this.Height;
+            int t1 = (inputPanel1.Enabled) ? inputPanel1.VisibleDesktop.Height : this.ClientSize.Height;
             int i2 = t1 - i1;
             textBox1.Height = (i2 > 0) ? i2 : 0;
         }
@@ -209,7 +211,7 @@ namespace Notepad
             }
             else
             {
-                rkey.SetValue("Font", textBox1.Font.Name, RegistryValueKind.String);
+                rkey.SetValue("Font", textBox1.Font.OriginalFontName, RegistryValueKind.String);
                 rkey.SetValue("Zoom", textBox1.Font.Size.ToString(), RegistryValueKind.String);
                 rkey.Close();
             }
@@ -395,7 +397,7 @@ namespace Notepad
             menuItemCut.Enabled = (textBox1.SelectionLength > 0);
             menuItemClear.Enabled = menuItemCut.Enabled;
             menuItemCopy.Enabled = menuItemCut.Enabled;
-            menuItemEditPaste.Enabled = System.Windows.Forms.Clipboard.GetDataObject().GetDataPresent(System.Windows.Forms.DataFormats.StringFormat, true);
+            menuItemEditPaste.Enabled = System.Windows.Forms.Clipboard.GetDataObject()?.GetDataPresent(System.Windows.Forms.DataFormats.StringFormat, true) == true;
             menuItemSelectAll.Enabled = (textBox1.TextLength > 0);
         }
         #endregion
@@ -818,7 +820,7 @@ namespace Notepad
             // 
             this.buttonReplace.Location = new System.Drawing.Point(147, 41);
             this.buttonReplace.Name = "buttonReplace";
-            this.buttonReplace.Size = new System.Drawing.Size(72, 20);
+            this.buttonReplace.Size = new System.Drawing.Size(72, 22);
             this.buttonReplace.TabIndex = 5;
             this.buttonReplace.Text = "Replace";
             this.buttonReplace.Click += new System.EventHandler(this.buttonReplace_Click);
@@ -827,7 +829,7 @@ namespace Notepad
             // 
             this.buttonFind.Location = new System.Drawing.Point(147, 13);
             this.buttonFind.Name = "buttonFind";
-            this.buttonFind.Size = new System.Drawing.Size(72, 20);
+            this.buttonFind.Size = new System.Drawing.Size(72, 22);
             this.buttonFind.TabIndex = 3;
             this.buttonFind.Text = "Find";
             this.buttonFind.Click += new System.EventHandler(this.buttonFind_Click);
