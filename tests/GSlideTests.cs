@@ -37,7 +37,7 @@ namespace Suite.Tests
 			File.WriteAllText(Path.Combine(Dir, "context", "t", "context.xml"), "<context>" + Bar + elements + "</context>");
 			string sh = Path.Combine(Dir, "actions", "ScriptEngines", "sh");
 			Directory.CreateDirectory(sh);
-			foreach (string name in "start exit left dbl sweep hold bar face menu key err".Split(' '))
+			foreach (string name in "start exit left dbl sweep hold bar face menu key err act".Split(' '))
 				File.WriteAllText(Path.Combine(sh, name + ".sh"), "echo " + name + " >> \"" + Dir + "/ran\"\n");
 
 			Program.basePath = Dir;
@@ -59,9 +59,9 @@ namespace Suite.Tests
 			foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
 		}
 
-		static void On(GPane p, string name, EventArgs e)
+		public static void On(GPane p, string name, EventArgs e)
 		{
-			typeof(Control).GetMethod("On" + name, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(p, new object[] { e });
+			typeof(Form).GetMethod("On" + name, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(p, new object[] { e });
 		}
 
 		public static void Mouse(GPane p, string what, int x, int y) { On(p, "Mouse" + what, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
@@ -257,7 +257,7 @@ namespace Suite.Tests
 		public void EventHandlersRunTheirActionsAfterTheStateIsWritten()
 		{
 			GPane p = Slide.Start("<onDoubleClick>dbl.sh</onDoubleClick><onSweepLeft>sweep.sh</onSweepLeft><onTapAndHold>hold.sh</onTapAndHold>"
-				+ "<onTopBarClick>bar.sh</onTopBarClick>");
+				+ "<onTopBarClick>bar.sh</onTopBarClick><onActivate>act.sh</onActivate>");
 			Slide.Tap(p, 2);
 			Slide.DoubleClick(p);
 			Assert.True(Slide.Ran("dbl"));
@@ -272,6 +272,8 @@ namespace Suite.Tests
 			Assert.True(Slide.Ran("sweep"));
 			Slide.Mouse(p, "Down", 100, 10);
 			Assert.True(Slide.Ran("bar"));
+			Slide.On(p, "Activated", EventArgs.Empty);
+			Assert.True(Slide.Ran("act"));
 		}
 
 		[Fact]

@@ -110,6 +110,8 @@ namespace GSlide
 			this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.GPane_MouseMove);
             this.LostFocus += new EventHandler(this.GPane_OnLostFocus);
             this.GotFocus += new EventHandler(this.GPane_OnGotFocus);
+            this.Activated += new EventHandler(this.OnActivate);
+            this.Deactivate += new EventHandler(this.OnDeactivate);
             this.ResumeLayout(false);
             faceList 				= 	new GFaceList(this);
 			gMessage				= 	new GMessage();
