@@ -66,6 +66,8 @@ namespace Suite.Tests
 					}
 				dialog.Close();
 			};
+			// An Application.Exit of another test on this thread leaves a quit message that would end the dialog at once.
+			Application.DoEvents();
 			timer.Start();
 			try { act(); }
 			finally { timer.Dispose(); }
