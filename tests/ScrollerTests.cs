@@ -204,6 +204,17 @@ namespace Suite.Tests
 			pane.CurrentKList.MouseUp(Scroll.At(100, Scroll.Row(4)));
 			Assert.Equal("start bar sweep hold", Scroll.Ran(dir, 4));
 		}
+
+		[Fact]
+		public void DeactivateAndActivateRunTheirActions()
+		{
+			string dir = Scroll.Base(Scroll.Scripts + "<onDeactivate>exit.sh</onDeactivate><onActivate>open.sh</onActivate>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			typeof(Form).GetMethod("OnDeactivate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pane, new object[] { EventArgs.Empty });
+			Assert.Equal("exit", Scroll.Ran(dir, 1));
+			typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pane, new object[] { EventArgs.Empty });
+			Assert.Equal("exit open", Scroll.Ran(dir, 2));
+		}
 	}
 
 	public class ScrollerCallbackTests

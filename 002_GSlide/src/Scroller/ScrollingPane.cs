@@ -845,6 +845,8 @@ namespace Scroller
 			this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.ScrollingPane_MouseMove);
 			this.LostFocus +=new EventHandler(this.ScrollingPane_OnLostFocus);
 			this.GotFocus +=new EventHandler(this.ScrollingPane_OnGotFocus);
+			this.Activated +=new EventHandler(this.OnActivate);
+			this.Deactivate +=new EventHandler(this.OnDeactivate);
 			this.ResumeLayout(false);
 
 		}
