@@ -378,6 +378,14 @@ namespace Suite.Tests
 		}
 
 		[Fact]
+		public void MethodCallsAreAppliedInTheOrderOfTheFile()
+		{
+			GPane p = Slide.Start("");
+			Slide.Callback(p, string.Concat(Enumerable.Range(1, 9).Select(i => Slide.Call("settopbartext", "T" + i))));
+			Assert.Equal("T9", ContextHandler.topBarText);
+		}
+
+		[Fact]
 		public void ReadCallBackMakesOneCallPerMethodCallWithItsParameters()
 		{
 			Slide.Start("");

@@ -22,7 +22,7 @@ namespace GSlide
 		public static GList listObject =  null;
 		public static GPane currentGPane = null;
 		public static Hashtable contextList;
-		public static Hashtable callbackList = new Hashtable();
+		public static System.Collections.Specialized.OrderedDictionary callbackList = new System.Collections.Specialized.OrderedDictionary();
 		public static string selfFileName;
 		public static bool paused = false;
 		public static Bitmap pauseBMP;
