@@ -1283,7 +1283,7 @@ namespace GSlide
                         }
 
                         try {
-                         	addItemObject.container = (bool)dictionary["container"];
+                         	addItemObject.container = Convert.ToBoolean(dictionary["container"]);
                         } catch {
                         	addItemObject.container = false;
                         }
