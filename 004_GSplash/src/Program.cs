@@ -91,6 +91,7 @@ namespace GSplash
 		
 		public void Exit(object sender, System.EventArgs e)
 		{
+			this.LostFocus -= new System.EventHandler(this.Exit);
 			Application.Exit();
 		}
 
