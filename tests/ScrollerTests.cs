@@ -357,7 +357,7 @@ namespace Suite.Tests
 		}
 
 		[Fact]
-		public void JsonItemsRowHeightHandlersAndMessagesTakeEffectAndDeleteCallbackRemovesTheFile()
+		public void JsonItemsRowHeightBorderHandlersAndMessagesTakeEffectAndDeleteCallbackRemovesTheFile()
 		{
 			string dir = Scroll.Base("");
 			ScrollingPane pane = Scroll.Start(dir, "t");
@@ -365,7 +365,8 @@ namespace Suite.Tests
 			Apply(dir, pane, ScrollerCallbackTests.Call("loadfromjson", "{items:[{\"name\":\"one\",\"body\":\"1\"},{\"name\":\"two\",\"path\":\"/t\"}]}")
 				+ "<methodCall><methodName>setrowheight</methodName><params><param><value><int>60</int></value></param></params></methodCall>"
 				+ ScrollerCallbackTests.Call("seteventhandler", "onSweepLeft", "left.sh", "") + ScrollerCallbackTests.Call("showmessage", "Hello")
-				+ ScrollerCallbackTests.Call("deletecallback"));
+				+ ScrollerCallbackTests.Call("setbordercolor", "#00FF00") + ScrollerCallbackTests.Call("deletecallback"));
+			Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 0), ContextHandler.borderColorObject);
 			Assert.Equal(new[] { "one", "two" }, Scroll.Names(pane));
 			Assert.Equal("/t", ((KItem)pane.CurrentKList.kitems[1]).path);
 			Assert.Equal(60, ContextHandler.itemHeight);

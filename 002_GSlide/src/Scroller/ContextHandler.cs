@@ -22,8 +22,9 @@ namespace Scroller
 		public static Color topBarTextColorObject;
 
 		// list and items
-		public static Color panelBackgroundColorObject, borderColorObject, itemTextColorObject, itemSelectedTextColorObject, itemBodyTextColorObject;
+		public static Color panelBackgroundColorObject, itemTextColorObject, itemSelectedTextColorObject, itemBodyTextColorObject;
 		public static string panelBackgroundImageName, itemSelectImageName, borderColor, hideBackItem, includeItemBody, disableSelection, disableScrolling;
+		public static Color borderColorObject { get { return Program.HexToColor(borderColor); } }
 		public static Bitmap panelBackgroundImage, itemBackgroundImage, itemSelectImage;
 		public static string fontFamily, itemBodyFontFamily;
 		public static int fontSize, itemBodyFontSize, itemHeight, itemMarginLeft, itemMarginTop, itemBodyTextMarginLeft, itemBodyTextMarginTop;
@@ -79,7 +80,6 @@ namespace Scroller
 			itemSelectImageName = G.Setting(c, "itemSelectImageName", "");
 			itemSelectImage = G.LoadImage(folder, itemSelectImageName, false);
 			borderColor = G.Setting(c, "rowBorderColor", "");
-			borderColorObject = G.Colour(c, "rowBorderColor", "");
 			itemTextColorObject = G.Colour(c, "itemTextColor", "#000000");
 			itemSelectedTextColorObject = G.Colour(c, "itemSelectedTextColor", "#000000");
 			itemBodyTextColorObject = G.Colour(c, "itemBodyTextColor", "#808080");
