@@ -345,6 +345,15 @@ namespace Suite.Tests
 		}
 
 		[Fact]
+		public void MethodCallsAreAppliedInTheOrderOfTheFile()
+		{
+			string dir = Scroll.Base("");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			Apply(dir, pane, string.Concat(Enumerable.Range(1, 9).Select(i => ScrollerCallbackTests.Call("settopbartext", "T" + i))));
+			Assert.Equal("T9", ContextHandler.topBarText);
+		}
+
+		[Fact]
 		public void ImagesAreLoadedFromTheContextFolderAndAMissingOneLeavesTheFormer()
 		{
 			string dir = Scroll.Base("<defaultItemIconName>../default/item.png</defaultItemIconName>");

@@ -23,7 +23,7 @@ namespace Scroller
 		public static KList listObject = null;
 	    public static ScrollingPane currentScrollingPane = null;
 	    public static Hashtable contextList;
-	    public static Hashtable callbackList = new Hashtable();
+	    public static IDictionary callbackList = new System.Collections.Specialized.OrderedDictionary();
 	    public static string selfFileName;
 	 
 	    [MTAThread]
