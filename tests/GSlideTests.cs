@@ -346,14 +346,14 @@ namespace Suite.Tests
 		{
 			GPane p = Slide.Start("");
 			Slide.Callback(p, Slide.Call("setrowheight", "50") + Slide.Call("setbordercolor", "#FF0000") + Slide.Call("sethideicons", "true")
-				+ Slide.Call("setincludeitembody", "true") + Slide.Call("setdisablescrolling", "true") + Slide.Call("setdisableselection", "true")
+				+ Slide.Call("sethideitemname", "true") + Slide.Call("setincludeitembody", "true") + Slide.Call("setdisablescrolling", "true") + Slide.Call("setdisableselection", "true")
 				+ Slide.Call("setfilter", "*.dat") + Slide.Call("loadmenuitems", "[{\"name\":\"M\",\"action\":\"menu.sh\"}]")
 				+ Slide.Call("loadtouchfaces", "[{\"id\":\"z\",\"marginLeft\":\"0\",\"marginTop\":\"0\",\"width\":\"9\",\"height\":\"9\",\"onClick\":\"\",\"onClickUp\":\"\"}]")
 				+ Slide.Call("hidemessage", "") + Slide.Call("getitemindexlist", "") + Slide.Call("setpauseimage", "folder.png")
 				+ Slide.Call("deletecallback", ""));
 			Assert.Equal(50, ContextHandler.rowHeight);
 			Assert.Equal(Color.FromArgb(255, 0, 0), ContextHandler.borderColorObject);
-			Assert.Equal("true true true true", string.Join(" ", ContextHandler.hideItemIcons, ContextHandler.includeItemBody,
+			Assert.Equal("true true true true true", string.Join(" ", ContextHandler.hideItemIcons, ContextHandler.hideItemName, ContextHandler.includeItemBody,
 				ContextHandler.disableScrolling, ContextHandler.disableSelection));
 			Assert.Equal("*.dat", Program.filter);
 			Assert.Equal("M", p.Menu.MenuItems[1].MenuItems[0].Text);

@@ -725,9 +725,7 @@ namespace GSlide
 						case "sethideitemname":
 							callbackValue = currentCallback.getParameter(0).paramValue.ToString();
 							
-							if (callbackValue.ToLower() != "true") {
-								ContextHandler.hideItemName = "false";
-							}
+							ContextHandler.hideItemName = (callbackValue.ToLower() != "true") ? "false" : "true";
 							refresh();
 							break;
 						case "setitemmarginright":
