@@ -246,7 +246,7 @@ namespace GSlide
 			maxItemBodyLength = Number(c, "maxItemBodyLength", 0);
 
 			hideItemIcons = Setting(c, "hideItemIcons", "false");
-			iconPath = Path.Combine(folder, Setting(c, "iconPath", "icons"));
+			iconPath = Setting(c, "iconPath", "icons");
 			iconWidth = Number(c, "iconWidth", 32);
 			iconMarginLeft = Number(c, "iconMarginLeft", 4);
 			iconMarginTop = Number(c, "iconMarginTop", 4);
@@ -314,7 +314,7 @@ namespace GSlide
 
 		public static string ContextFolder(string basePath, string context)
 		{
-			return Path.Combine(Path.Combine(basePath, "context"), context);
+			return Path.Combine(basePath, "context", context);
 		}
 
 		// The image fileName (absolute, or relative to folder; \ or / separators); when it is not named or

@@ -153,7 +153,7 @@ namespace Scroller
 		                    ContextHandler.messageBackgroundImageName = valueString;
 		                    try
 		                    {
-		                        ContextHandler.messageBackgroundImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
+		                        ContextHandler.messageBackgroundImage = new Bitmap(Path.Combine(basePath, "context", context, valueString));
 		                    }
 		                    catch{}
 		                }
@@ -262,7 +262,7 @@ namespace Scroller
                             ContextHandler.topBarImageName = valueString;
                             try
                             {
-                                ContextHandler.topBarImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
+                                ContextHandler.topBarImage = new Bitmap(Path.Combine(basePath, "context", context, valueString));
                                 currentScrollingPane.reDrawTopBar = true;
                             }
                             catch{}
@@ -277,7 +277,7 @@ namespace Scroller
                             ContextHandler.panelBackgroundImageName = valueString;
                             try
                             {
-                                ContextHandler.panelBackgroundImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
+                                ContextHandler.panelBackgroundImage = new Bitmap(Path.Combine(basePath, "context", context, valueString));
                             }
                             catch{}
                             refresh();
@@ -292,7 +292,7 @@ namespace Scroller
                             ContextHandler.defaultImageName = valueString;
                             try
                             {
-                                ContextHandler.defaultImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
+                                ContextHandler.defaultImage = new Bitmap(Path.Combine(basePath, "context", context, valueString));
                             }
                             catch
                             {
@@ -310,7 +310,7 @@ namespace Scroller
                             ContextHandler.folderImageName = valueString;
                             try
                             {
-                                ContextHandler.folderImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
+                                ContextHandler.folderImage = new Bitmap(Path.Combine(basePath, "context", context, valueString));
                             }
                             catch
                             {
@@ -328,7 +328,7 @@ namespace Scroller
                             ContextHandler.folderImageName = valueString;
                             try
                             {
-                                ContextHandler.folderImage = new Bitmap(basePath + "/context/" + context + "/" + valueString);
+                                ContextHandler.folderImage = new Bitmap(Path.Combine(basePath, "context", context, valueString));
                             }
                             catch
                             {
