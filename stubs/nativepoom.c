@@ -130,8 +130,8 @@ static int collect(h *folder, const char *restriction, void **out)
 		if (strcmp(it->kind, kind)) continue;
 		if (restriction) {
 			const char *v = prop(it, name);
-			double d;
-			if (!v || !oadate(v, &d)) continue;
+			double d = NO_DATE;
+			if (v && !oadate(v, &d)) continue;
 			d = floor(d); /* the restriction names a day */
 			int keep = !strcmp(op, "=") ? d == when : !strcmp(op, "<>") ? d != when : !strcmp(op, "<") ? d < when
 				: !strcmp(op, "<=") ? d <= when : !strcmp(op, ">") ? d > when : !strcmp(op, ">=") ? d >= when : 0;
@@ -145,10 +145,10 @@ static int collect(h *folder, const char *restriction, void **out)
 
 static int cmp(item *a, item *b, const char *name)
 {
-	const char *x = prop(a, name) ? prop(a, name) : "", *y = prop(b, name) ? prop(b, name) : "";
-	double dx, dy;
-	if (oadate(x, &dx) && oadate(y, &dy)) return dx < dy ? -1 : dx > dy;
-	return strcasecmp(x, y);
+	const char *x = prop(a, name), *y = prop(b, name);
+	double dx = NO_DATE, dy = NO_DATE; /* a missing date is POOM's "no date" */
+	if ((!x || oadate(x, &dx)) && (!y || oadate(y, &dy))) return dx < dy ? -1 : dx > dy;
+	return strcasecmp(x ? x : "", y ? y : "");
 }
 
 static int text(h *x, const char *name, char *buf, int size)

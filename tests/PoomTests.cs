@@ -62,14 +62,15 @@ namespace Suite.Tests
 		public void WritesTasksStartingTodayOrLaterSortedByDueDate()
 		{
 			string dir = Run.Temp("poom");
-			Poom.Store(dir, "[task]\nSubject=Later\nStartDate=" + Poom.Day(3, "00:00") + "\nDueDate=" + Poom.Day(9, "00:00") + "\n"
+			Poom.Store(dir, "[task]\nSubject=Someday\n[task]\nSubject=Later\nStartDate=" + Poom.Day(3, "00:00") + "\nDueDate=" + Poom.Day(9, "00:00") + "\n"
 				+ "[task]\nSubject=Started\nStartDate=" + Poom.Day(-1, "00:00") + "\nDueDate=" + Poom.Day(1, "00:00") + "\n"
 				+ "[task]\nSubject=Today\nStartDate=" + Poom.Day(0, "00:00") + "\nDueDate=" + Poom.Day(5, "00:00") + "\nBody=call\n");
 
 			string json = Poom.Main(dir, "tasks", "t.js");
 
-			Assert.StartsWith("{items:[{\"id\":\"1\",\"name\":\"Today\",\"objecttypename\":\"appointment\",\"body\":\"call\",\"validfromdate\":\""
+			Assert.StartsWith("{items:[{\"id\":\"1\",\"name\":\"Today\",\"objecttypename\":\"task\",\"body\":\"call\",\"validfromdate\":\""
 				+ DateTime.Today + "\",\"validuntildate\":\"" + DateTime.Today.AddDays(5) + "\"},{\"id\":\"2\",\"name\":\"Later\"", json);
+			Assert.Contains("{\"id\":\"3\",\"name\":\"Someday\"", json); // no dates: POOM's "no date" starts and is due last
 			Assert.DoesNotContain("Started", json);
 		}
 	}
