@@ -38,6 +38,11 @@ namespace Suite.Tests
 			File.WriteAllText(Path.Combine(dir, "notes.txt"), "text");
 			Assert.Equal(1, GImageExample.Program.Main(new[] { Path.Combine(dir, "notes.txt"), "50", Path.Combine(dir, "t.png") }));
 			Assert.False(File.Exists(Path.Combine(dir, "t.png")));
+
+			File.WriteAllText(Path.Combine(dir, "fake.png"), "text");
+			int code = 0;
+			Pad.Answer(() => code = GImageExample.Program.Main(new[] { Path.Combine(dir, "fake.png"), "50", Path.Combine(dir, "t.png") })); // its message box is closed
+			Assert.Equal(1, code);
 		}
 
 		[Theory]
