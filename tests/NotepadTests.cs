@@ -239,6 +239,7 @@ namespace Suite.Tests
 		[InlineData("The cat, the CAT.", 5, 0, "cat", true, 4, "Search Result: You found 'cat' at the 5. position.")]
 		[InlineData("a cat", 2, 3, "cat", false, 2, "Search Result: You only found 'cat' at the 3. position.")]
 		[InlineData("a cat", 0, 1, "dog", false, 0, "Search Result: 'dog' not found.")]
+		[InlineData("milk\nbread\nmilk", 0, 15, "milk", false, 0, "Search Result: You found 'milk' at the 1. position.")]
 		public void FindSelectsTheNextMatchAfterTheCaretAndGoesOnFromTheTop(string text, int start, int length, string term, bool matchCase, int found, string message)
 		{
 			TextBox box = Box(text, start, length);

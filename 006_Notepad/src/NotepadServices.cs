@@ -196,7 +196,7 @@ namespace Notepad
         /// </summary>
         public static Boolean Find(String Term, StringComparison Comparison)
         {
-            int start = textBox.SelectionStart + textBox.SelectionLength;
+            int start = textBox.SelectionStart + textBox.SelectedText.Length;
             int index = textBox.Text.IndexOf(Term, start, Comparison);
             Boolean wrapped = (index < 0 && start > 0);
             if (wrapped)
@@ -206,7 +206,7 @@ namespace Notepad
                 MessageBox.Show(String.Format(Resources.DialogSearchNotFound, Term), Resources.DialogSearchResultTitle);
                 return false;
             }
-            Boolean same = (index == textBox.SelectionStart && Term.Length == textBox.SelectionLength);
+            Boolean same = (index == textBox.SelectionStart && Term.Length == textBox.SelectedText.Length);
             textBox.Select(index, Term.Length);
             textBox.ScrollToCaret();
             if (wrapped)
