@@ -116,6 +116,7 @@ namespace Suite.Tests
 			{
 				Assert.Equal("Hello world", Pad.Text(form).Text);
 				Assert.Equal("note.txt", form.Text);
+				Assert.Equal(new[] { 0, 0 }, new[] { Pad.Text(form).SelectionStart, Pad.Text(form).SelectionLength });
 			}
 		}
 

@@ -150,6 +150,8 @@ namespace Notepad
         private static void setText(String text, String path)
         {
             textBox.Text = text;
+            // Mono selects the whole text when the box first gets the focus; the device leaves the caret at the start.
+            textBox.Select(0, 0);
             fileName = path;
             changed = false;
         }
