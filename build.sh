@@ -19,8 +19,8 @@ dotnet build tests/Suite.Tests.csproj -nologo -v quiet
 # Native stand-ins for the device (stubs/), built beside the programs that load them.
 native() { for dir in "${@:2}"; do mkdir -p "out/$dir"; gcc -shared -fPIC -O2 -o "out/$dir/lib$1.so" "stubs/$1.c"; done; }
 native coredll GSlide Notepad tests
-native aygshell GSlide Notepad tests
-[ -e stubs/nativepoom.c ] && native nativepoom GSlidePOOM tests
+native aygshell Notepad tests
+native nativepoom GSlidePOOM tests
 
 [ "${1:-}" = "--no-test" ] && exit 0
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
