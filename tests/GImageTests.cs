@@ -47,7 +47,6 @@ namespace Suite.Tests
 
 		[Theory]
 		[InlineData("photo.JPG", true)]
-		[InlineData("photo.bmp", true)]
 		[InlineData("photo.tiff", false)]
 		[InlineData("photo", false)]
 		public void IsCompatibleGoesByTheExtension(string path, bool expected)

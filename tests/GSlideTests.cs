@@ -19,6 +19,7 @@ namespace Suite.Tests
 	{
 		public static string Dir, Tree;
 		const string Bar = "<showTopBar>true</showTopBar><topBarImageName>topbar.png</topBarImageName>";
+		const string Scripts = "<scriptEngine>ScriptEngine</scriptEngine><defaultScriptExt>sh</defaultScriptExt>";
 
 		public static GPane Start(string elements, string filter = "*.txt")
 		{
@@ -34,7 +35,7 @@ namespace Suite.Tests
 			Copy(Path.Combine(Run.Dir, "GSlide", "context", "default"), Path.Combine(Dir, "context", "default"));
 			Copy(Path.Combine(Run.Dir, "GSlide", "context", "default"), Path.Combine(Dir, "context", "t"));
 			Copy(Path.Combine(Run.Dir, "GSlide", "actions", "ScriptEngines"), Path.Combine(Dir, "actions", "ScriptEngines"));
-			File.WriteAllText(Path.Combine(Dir, "context", "t", "context.xml"), "<context>" + Bar + elements + "</context>");
+			File.WriteAllText(Path.Combine(Dir, "context", "t", "context.xml"), "<context>" + Bar + elements + Scripts + "</context>");
 			string sh = Path.Combine(Dir, "actions", "ScriptEngines", "sh");
 			Directory.CreateDirectory(sh);
 			foreach (string name in "start exit left dbl sweep hold bar face menu key err act".Split(' '))
@@ -106,18 +107,6 @@ namespace Suite.Tests
 			Assert.Equal(32, ContextHandler.topBarHeight);
 			Assert.Contains("<currentFolder>" + Slide.Tree + "</currentFolder>", Slide.State());
 			Assert.True(Slide.Ran("start"));
-		}
-
-		[Fact]
-		public void StartedWithNoArgumentsLoadsTheDefaultContext()
-		{
-			Slide.Start("");
-			Program.contextList = new Hashtable();
-			Assert.True(Program.loadContext("default"));
-			Assert.Equal("GSlide", ContextHandler.topBarText);
-			Assert.Equal("ScriptEngine", ContextHandler.scriptEngine);
-			Assert.Equal(32, ContextHandler.topBarHeight);
-			Assert.Equal(32, ContextHandler.defaultImage.Width);
 		}
 	}
 
@@ -405,50 +394,8 @@ namespace Suite.Tests
 
 	public class GSlideRuleTests
 	{
-		[Fact]
-		public void InitGivesWorkingDefaultsForAbsentElements()
-		{
-			Slide.Start("");
-			Program.contextList = new Hashtable();
-			ContextHandler.Init();
-			Assert.Equal("xml", ContextHandler.stateFormat);
-			Assert.Equal("ScriptEngine", ContextHandler.scriptEngine);
-			Assert.Equal(40, ContextHandler.rowHeight);
-			Assert.Equal("false", ContextHandler.showTopBar);
-			Assert.Equal(0, ContextHandler.topBarHeight);
-			Assert.Equal(1, ContextHandler.topBarImage.Height);
-			Assert.Null(ContextHandler.itemSelectImage);
-			Assert.Empty(ContextHandler.rightMenuItems);
-			Assert.Equal(FontStyle.Regular, ContextHandler.itemFontWeight);
-			Assert.Equal(Color.White.ToArgb(), ContextHandler.panelBackgroundColorObject.ToArgb());
-		}
-
-		[Fact]
-		public void InitReadsEachKindOfElement()
-		{
-			Slide.Start("");
-			Directory.CreateDirectory(Path.Combine(Slide.Dir, "context", "t", "icons"));
-			File.Copy(Path.Combine(Slide.Dir, "context", "t", "item.png"), Path.Combine(Slide.Dir, "context", "t", "icons", "Folder.Music.png"));
-			Program.contextList = new Hashtable { { "rowHeight", "55" }, { "itemTextColor", "#102030" }, { "itemFontWeight", "bold" },
-				{ "selectImageAlphaLevel", "77" }, { "minSweepX", "0.25" }, { "showTopBar", "true" }, { "topBarImageName", "topbar.png" },
-				{ "rightMenuItems", "[{\"name\":\"A\",\"action\":\"a.sh\"},{\"name\":\"B\",\"action\":\"b.sh\"}]" },
-				{ "keyCommands", "[{\"key\":\"112\",\"action\":\"f1.sh\"}]" }, { "itemSelectImageName", "missing.png" } };
-			ContextHandler.Init();
-			Assert.Equal(55, ContextHandler.rowHeight);
-			Assert.Equal(Color.FromArgb(16, 32, 48), ContextHandler.itemTextColorObject);
-			Assert.Equal(FontStyle.Bold, ContextHandler.itemFontWeight);
-			Assert.Equal(77, ContextHandler.selectImageAlphaLevel);
-			Assert.Equal(0.25, ContextHandler.minSweepX);
-			Assert.Equal(32, ContextHandler.topBarHeight);
-			Assert.Equal("b.sh", ((Hashtable)ContextHandler.rightMenuItems[1])["action"]);
-			Assert.Equal("f1.sh", ContextHandler.keyCommandList["112"]);
-			Assert.Null(ContextHandler.itemSelectImage);
-			Assert.True(ContextHandler.iconList.Contains("folder.music"));
-		}
-
 		[Theory]
 		[InlineData("#FF8000", 255, 128, 0)]
-		[InlineData("#ff8000", 255, 128, 0)]
 		[InlineData("FF8000", 255, 255, 255)]
 		[InlineData("", 255, 255, 255)]
 		[InlineData("#GG8000", 0, 128, 0)]

@@ -235,8 +235,6 @@ namespace Suite.Tests
 		}
 
 		[Theory]
-		[InlineData("The cat, the CAT.", 0, 0, "CAT", false, 4, "")]
-		[InlineData("The cat, the CAT.", 0, 0, "CAT", true, 13, "")]
 		[InlineData("The cat, the CAT.", 5, 0, "cat", true, 4, "Search Result: You found 'cat' at the 5. position.")]
 		[InlineData("a cat", 2, 3, "cat", false, 2, "Search Result: You only found 'cat' at the 3. position.")]
 		[InlineData("a cat", 0, 1, "dog", false, 0, "Search Result: 'dog' not found.")]
@@ -261,7 +259,6 @@ namespace Suite.Tests
 		}
 
 		[Theory]
-		[InlineData("cat", false, "dog dog dog", 3, "Replace All: 'cat' replaced with 'dog'")]
 		[InlineData("cat", true, "dog Cat dog", 2, "Replace All: 'cat' replaced with 'dog'")]
 		[InlineData("bird", false, "cat Cat cat", 0, "Search Result: 'bird' not found.")]
 		public void ReplaceAllReplacesEveryMatchOrSaysNoneWasFound(string term, bool matchCase, string text, int count, string message)

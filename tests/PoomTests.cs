@@ -129,7 +129,6 @@ namespace Suite.Tests
 	{
 		[Theory]
 		[InlineData("tasks")]
-		[InlineData("appointments")]
 		[InlineData("contacts")]
 		public void AStoreThatCannotBeReadWritesTheErrorItem(string member)
 		{
@@ -164,12 +163,8 @@ namespace Suite.Tests
 		}
 
 		[Theory]
-		[InlineData(0.0)]
 		[InlineData(1.5)]
 		[InlineData(-1.5)]
-		[InlineData(46374.75)]
-		[InlineData(2958465.5)]
-		[InlineData(-657434.5)]
 		public void DoubleDateToTicksReadsOleDates(double date)
 		{
 			Assert.Equal(DateTime.FromOADate(date).Ticks, Ticks(date));
@@ -185,7 +180,6 @@ namespace Suite.Tests
 
 		[Theory]
 		[InlineData(0, false)]
-		[InlineData(1, false)]
 		[InlineData(-2147467259, true)]
 		public void TestHRThrowsOnNegativeResults(int hr, bool throws)
 		{

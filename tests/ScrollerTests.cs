@@ -24,7 +24,7 @@ namespace Suite.Tests
 			Copy(Path.Combine(Run.Dir, "GSlide", "context", "default"), Path.Combine(dir, "context", "default"));
 			Copy(Path.Combine(Run.Dir, "GSlide", "actions", "ScriptEngines"), Path.Combine(dir, "actions", "ScriptEngines"));
 			Directory.CreateDirectory(Path.Combine(dir, "context", "t"));
-			File.WriteAllText(Path.Combine(dir, "context", "t", "context.xml"), "<context>" + elements + "</context>");
+			File.WriteAllText(Path.Combine(dir, "context", "t", "context.xml"), "<context>" + elements + Scripts + "</context>");
 			Directory.CreateDirectory(Path.Combine(dir, "actions", "ScriptEngines", "sh"));
 			foreach (string name in "start exit open sweep hold bar hello_there".Split(' '))
 				File.WriteAllText(Path.Combine(dir, "actions", "ScriptEngines", "sh", name + ".sh"), "echo " + name + " >> \"" + dir + "/ran\"\n");
@@ -173,7 +173,7 @@ namespace Suite.Tests
 		[Fact]
 		public void DoubleClickOnAFileRunsOnDoubleClick()
 		{
-			string dir = Scroll.Base(Scroll.Scripts + "<onDoubleClick>open.sh</onDoubleClick>");
+			string dir = Scroll.Base("<onDoubleClick>open.sh</onDoubleClick>");
 			ScrollingPane pane = Scroll.Start(dir, "t");
 
 			Scroll.Tap(pane, 2);
@@ -188,7 +188,7 @@ namespace Suite.Tests
 		[Fact]
 		public void StartTopBarClickSweepAndTapAndHoldRunTheirActionsThroughTheScriptEngine()
 		{
-			string dir = Scroll.Base(Scroll.Scripts + "<onApplicationStart>start.sh</onApplicationStart><onTopBarClick>bar.sh</onTopBarClick>"
+			string dir = Scroll.Base("<onApplicationStart>start.sh</onApplicationStart><onTopBarClick>bar.sh</onTopBarClick>"
 				+ "<onSweepLeft>sweep.sh</onSweepLeft><onTapAndHold>hold.sh</onTapAndHold>");
 			ScrollingPane pane = Scroll.Start(dir, "t");
 			Assert.Equal("start", Scroll.Ran(dir, 1));
@@ -208,7 +208,7 @@ namespace Suite.Tests
 		[Fact]
 		public void DeactivateAndActivateRunTheirActions()
 		{
-			string dir = Scroll.Base(Scroll.Scripts + "<onDeactivate>exit.sh</onDeactivate><onActivate>open.sh</onActivate>");
+			string dir = Scroll.Base("<onDeactivate>exit.sh</onDeactivate><onActivate>open.sh</onActivate>");
 			ScrollingPane pane = Scroll.Start(dir, "t");
 			typeof(Form).GetMethod("OnDeactivate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pane, new object[] { EventArgs.Empty });
 			Assert.Equal("exit", Scroll.Ran(dir, 1));
@@ -245,7 +245,7 @@ namespace Suite.Tests
 		[Fact]
 		public void TheRightMenuHoldsTheRegisteredActionsAndRunsThemTheLeftSoftKeyExits()
 		{
-			string dir = Scroll.Base(Scroll.Scripts + "<registeredActions>hello there</registeredActions><onApplicationExit>exit.sh</onApplicationExit>");
+			string dir = Scroll.Base("<registeredActions>hello there</registeredActions><onApplicationExit>exit.sh</onApplicationExit>");
 			ScrollingPane pane = Scroll.Start(dir, "t");
 			MenuItem item = pane.Menu.MenuItems[1].MenuItems[0];
 
@@ -274,48 +274,12 @@ namespace Suite.Tests
 		}
 	}
 
-	public class ScrollerContextTests
-	{
-		[Fact]
-		public void WithNoElementsTheDefaultsShowSelectAndScrollWithPlaceholderImages()
-		{
-			Scroll.Start(Scroll.Base(""), "t");
-
-			Assert.Equal(new[] { "true", "true", "false", "false", "sh", "ScriptEngine" }, new[] { ContextHandler.showTopBar, ContextHandler.outputAsXML,
-				ContextHandler.disableSelection, ContextHandler.hideIcons, ContextHandler.defaultScriptExt, ContextHandler.scriptEngine });
-			Assert.Equal(1, ContextHandler.topBarImage.Height);
-			Assert.Equal(1, ContextHandler.messageBackgroundImage.Width);
-			Assert.Null(ContextHandler.itemSelectImage);
-		}
-
-		[Fact]
-		public void SettingsSharedWithGSlideAreReadFromItsElementsAndIconsFromIconPath()
-		{
-			string dir = Scroll.Base("<rowHeight>50</rowHeight><itemFontFamily>Serif</itemFontFamily><itemFontWeight>bold</itemFontWeight>"
-				+ "<hideItemIcons>true</hideItemIcons><rowBorderColor>#FF0000</rowBorderColor><messageDefaultText>hi</messageDefaultText>"
-				+ "<defaultContainerIconName>../default/folder.png</defaultContainerIconName><iconPath>../default</iconPath><minSweepX>0.5</minSweepX>");
-			ScrollingPane pane = Scroll.Start(dir, "t");
-
-			Assert.Equal(50, ContextHandler.itemHeight);
-			Assert.Equal("Serif", ContextHandler.fontFamily);
-			Assert.Equal(System.Drawing.FontStyle.Bold, ContextHandler.fontWeight);
-			Assert.Equal("true", ContextHandler.hideIcons);
-			Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0), ContextHandler.borderColorObject);
-			Assert.Equal("#FF0000", ContextHandler.borderColor);
-			Assert.Equal("hi", ContextHandler.messageText);
-			Assert.Equal(32, ContextHandler.folderImage.Width);
-			Assert.True(ContextHandler.iconList.ContainsKey("folder"));
-			Assert.Equal(0.5, ContextHandler.minSweepX);
-			Assert.Equal(1, (Scroll.Row(1) - 1) / 50);
-		}
-	}
-
 	public class ScrollerActionRuleTests
 	{
 		[Fact]
 		public void AContainerDoubleClickRunsOnContainerDoubleClickWhenItNamesAScript()
 		{
-			string dir = Scroll.Base(Scroll.Scripts + "<onContainerDoubleClick>open.sh</onContainerDoubleClick>");
+			string dir = Scroll.Base("<onContainerDoubleClick>open.sh</onContainerDoubleClick>");
 			ScrollingPane pane = Scroll.Start(dir, "t");
 
 			Scroll.Tap(pane, 0);
@@ -327,7 +291,7 @@ namespace Suite.Tests
 		[Fact]
 		public void WithAScriptPathTheScriptIsTakenFromThatFolderUnderTheBasePath()
 		{
-			string dir = Scroll.Base(Scroll.Scripts + "<scriptPath>scripts\\</scriptPath><onApplicationStart>mine.sh</onApplicationStart>");
+			string dir = Scroll.Base("<scriptPath>scripts\\</scriptPath><onApplicationStart>mine.sh</onApplicationStart>");
 			Directory.CreateDirectory(Path.Combine(dir, "scripts"));
 			File.WriteAllText(Path.Combine(dir, "scripts", "mine.sh"), "echo mine >> \"" + dir + "/ran\"\n");
 

@@ -148,9 +148,9 @@ namespace GSlide
 
 			stateFormat = Setting(c, "stateFormat", "xml");
 			stateSyntax = Setting(c, "stateSyntax", ",,state,[],;");
-			scriptEngine = Setting(c, "scriptEngine", "ScriptEngine");
+			scriptEngine = Setting(c, "scriptEngine", "");
 			scriptPath = Setting(c, "scriptPath", "");
-			defaultScriptExt = Setting(c, "defaultScriptExt", "sh");
+			defaultScriptExt = Setting(c, "defaultScriptExt", "");
 			loadContextRootDir = Setting(c, "loadContextRootDir", "true");
 
 			onActivate = Setting(c, "onActivate", "");

@@ -129,9 +129,9 @@ namespace Scroller
 			pauseImageObject = G.LoadImage(folder, G.Setting(c, "pauseImageName", ""), true);
 
 			outputAsXML = G.Setting(c, "outputAsXML", "true");
-			scriptEngine = G.Setting(c, "scriptEngine", "ScriptEngine");
+			scriptEngine = G.Setting(c, "scriptEngine", "");
 			scriptPath = G.Setting(c, "scriptPath", "");
-			defaultScriptExt = G.Setting(c, "defaultScriptExt", "sh");
+			defaultScriptExt = G.Setting(c, "defaultScriptExt", "");
 			onApplicationStart = G.Setting(c, "onApplicationStart", "");
 			onApplicationExit = G.Setting(c, "onApplicationExit", "");
 			onActivate = G.Setting(c, "onActivate", "");
