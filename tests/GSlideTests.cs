@@ -107,6 +107,9 @@ namespace Suite.Tests
 			Assert.Equal(32, ContextHandler.topBarHeight);
 			Assert.Contains("<currentFolder>" + Slide.Tree + "</currentFolder>", Slide.State());
 			Assert.True(Slide.Ran("start"));
+
+			Assert.False(Program.loadContext("missing")); // a context with no context.xml: the defaults
+			Assert.Equal(names, Slide.Names(new GPane(Slide.Tree)));
 		}
 	}
 
@@ -283,8 +286,8 @@ namespace Suite.Tests
 			Slide.Start("<scriptEngine>missing</scriptEngine><onApplicationStart>start.sh</onApplicationStart>");
 			Assert.Contains("<name>faultString</name>", File.ReadAllText(Slide.Actions("gslide.error.xml")));
 			GPane p = Slide.Start("<onError>err.sh</onError>");
-			Slide.Key(p, Keys.Insert);
-			Assert.Contains("gslide.callback.xml", File.ReadAllText(Slide.Actions("gslide.error.xml")));
+			Slide.Callback(p, "<methodCall>");
+			Assert.Contains("readCallBack", File.ReadAllText(Slide.Actions("gslide.error.xml")));
 			Assert.True(Slide.Ran("err"));
 		}
 	}
@@ -379,6 +382,7 @@ namespace Suite.Tests
 		public void ReadCallBackMakesOneCallPerMethodCallWithItsParameters()
 		{
 			Slide.Start("");
+			Assert.False(Program.readCallBack());
 			File.WriteAllText(Slide.Actions("gslide.callback.xml"), "<?xml version=\"1.0\"?><methodCalls>" + Slide.Call("showmessage", "Hi", "")
 				+ "<methodCall><methodName>setrowheight</methodName><params><param><value><int>30</int></value></param></params></methodCall>"
 				+ Slide.Call("showmessage", "Again") + "</methodCalls>");

@@ -852,7 +852,7 @@ namespace GSlide
 
 			try {
 				settingsPath = basePath + @"\context\" + context + @"\context.xml";
-				reader = new XmlTextReader (settingsPath);
+				reader = new XmlTextReader (File.OpenRead(settingsPath));
 				reader.XmlResolver = null;
 			}
 			catch { return false;}
@@ -908,7 +908,7 @@ namespace GSlide
 
 			try {
 				settingsPath = basePath + @"\context\" + context + @"\context.xml";
-				reader = new XmlTextReader (settingsPath);
+				reader = new XmlTextReader (File.OpenRead(settingsPath));
 				reader.XmlResolver = null;
 			}
 			catch { return false;}
@@ -961,7 +961,7 @@ namespace GSlide
 			ActionCallback currentCallback = new ActionCallback("</>");
 
 			try {
-				reader = new XmlTextReader (basePath + @"\actions\gslide.callback.xml");
+				reader = new XmlTextReader (File.OpenRead(basePath + @"\actions\gslide.callback.xml"));
 				reader.XmlResolver = null;
 			} catch {
 				return false;
