@@ -215,16 +215,19 @@ namespace Suite.Tests
 		public void EscExitsSpacePausesDeleteEmptiesTabSavesListPng()
 		{
 			GPane p = Slide.Start("<onApplicationExit>exit.sh</onApplicationExit>");
+			p.Show();
+			p.Refresh();
+			Slide.Key(p, Keys.Delete);
+			Assert.Empty(p.CurrentGList.gItems);
 			string cwd = Environment.CurrentDirectory;
 			Environment.CurrentDirectory = Slide.Dir;
 			try { Slide.Key(p, Keys.Tab); } finally { Environment.CurrentDirectory = cwd; }
-			Assert.True(File.Exists(Path.Combine(Slide.Dir, "list.png")));
+			using (Bitmap list = new Bitmap(Path.Combine(Slide.Dir, "list.png")))
+				Assert.Equal(0, Enumerable.Range(0, 400).Sum(y => Enumerable.Range(40, 60).Count(x => list.GetPixel(x, y).R < 128)));
 			Slide.Key(p, Keys.Space);
 			Assert.True(Program.paused);
 			Slide.Key(p, Keys.Space);
 			Assert.False(Program.paused);
-			Slide.Key(p, Keys.Delete);
-			Assert.Empty(p.CurrentGList.gItems);
 			Slide.Key(p, Keys.Escape);
 			Assert.True(Slide.Ran("exit"));
 		}

@@ -749,6 +749,7 @@ namespace GSlide
                     CurrentGList.gItems.Clear();
                     CurrentGList.gItems.TrimToSize();
                     CurrentGList.PreRender();
+                    reDraw();
                     break;
                 case "119":
                     Program.paused = false;
