@@ -207,6 +207,16 @@ namespace Suite.Tests
 			p.Menu.MenuItems[1].MenuItems[0].PerformClick();
 			Assert.True(Slide.Ran("menu"));
 		}
+
+		[Fact]
+		public void TheRightSoftKeyWithNoEntriesRunsOnRightMenuClick()
+		{
+			GPane p = Slide.Start("");
+			p.Menu.MenuItems[1].PerformClick();
+			p = Slide.Start("<onRightMenuClick>menu.sh</onRightMenuClick>");
+			p.Menu.MenuItems[1].PerformClick();
+			Assert.True(Slide.Ran("menu"));
+		}
 	}
 
 	public class GSlideKeyTests

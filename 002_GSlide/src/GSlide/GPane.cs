@@ -90,6 +90,7 @@ namespace GSlide
                 this.menuItem1.Text = "&" + ContextHandler.leftMenuLabel;
                 this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
                 this.menuItem2.Text = "&" + ContextHandler.rightMenuLabel;
+                this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
 
                 this.Menu = mainMenu1;
             
@@ -616,11 +617,10 @@ namespace GSlide
 			//CALL BACK ACTION
 			MenuItem tempMenu = (MenuItem) sender;
 			int index = tempMenu.Parent.MenuItems.IndexOf(tempMenu);
-			Hashtable action = (Hashtable) ContextHandler.rightMenuItems[index];
 			if(ContextHandler.onRightMenuClick != "" && ContextHandler.rightMenuItemsString.Trim()==""){
 				Program.runActionProcess(ContextHandler.scriptEngine,ContextHandler.onRightMenuClick);
-			}else{
-				
+			}else if(tempMenu != menuItem2){
+				Hashtable action = (Hashtable) ContextHandler.rightMenuItems[index];
 				string sh = action["action"].ToString();
 				if(sh!=""){
                     Program.runActionProcess(ContextHandler.scriptEngine,sh);
