@@ -310,7 +310,7 @@ namespace Suite.Tests
 		[Fact]
 		public void InsertSavesTheStateAndAppliesTheCallbackFile()
 		{
-			GPane p = Slide.Start("");
+			GPane p = Slide.Start("<panelBackgroundColor>#000000</panelBackgroundColor>");
 			Slide.Callback(p, Slide.Call("settopbartext", "From a script") + Slide.Call("changedirectory", Path.Combine(Slide.Tree, "a"))
 				+ Slide.Call("showmessage", "Hello", "5", "6") + Slide.Call("setbackgroundimage", "message.png")
 				+ Slide.Call("seteventhandler", "onSweepLeft", "other.sh", "ScriptEngine"));
@@ -321,6 +321,7 @@ namespace Suite.Tests
 			Assert.True(p.gMessage.showMessage);
 			Assert.Equal("Hello", p.gMessage.message);
 			Assert.Equal(240, ContextHandler.panelBackgroundImage.Width);
+			Assert.Equal(Color.White.ToArgb(), p.CurrentGList.theBitmap.GetPixel(300, 400).ToArgb());
 			Assert.Equal("other.sh", ContextHandler.onSweepLeft);
 		}
 

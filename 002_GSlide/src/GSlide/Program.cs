@@ -503,6 +503,7 @@ namespace GSlide
 								try {
 									ContextHandler.panelBackgroundImage = new Bitmap(path);
 								} catch {}
+								refresh();
 							}
 							break;
 						
