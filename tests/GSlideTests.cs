@@ -282,6 +282,18 @@ namespace Suite.Tests
 		}
 
 		[Fact]
+		public void TapAndHoldOnAShortListRunsAfterAMoveWithNoButton()
+		{
+			GPane p = Slide.Start("<onTapAndHold>hold.sh</onTapAndHold>", "*.dat");
+			Slide.Tap(p, 2);
+			Slide.On(p, "MouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, 117, 0));
+			Slide.Mouse(p, "Down", 10, 117);
+			p.CurrentGList.clickTime = DateTime.Now.AddMilliseconds(-1500);
+			Slide.Mouse(p, "Up", 10, 117);
+			Assert.True(Slide.Ran("hold"));
+		}
+
+		[Fact]
 		public void TouchFacesRunTheirOnClickActionWhenPressed()
 		{
 			GPane p = Slide.Start("<touchFaces>[{\"id\":\"f1\",\"marginLeft\":\"0\",\"marginTop\":\"400\",\"width\":\"100\",\"height\":\"100\","

@@ -441,7 +441,7 @@ namespace GSlide
             {
                 return;
             }
-			else if(currentY > ContextHandler.topBarHeight){
+			else if(currentY > ContextHandler.topBarHeight && e.Button != MouseButtons.None){
 				this.CurrentGList.MouseMove(e);
                 this.reDraw();
 			}else{
