@@ -97,6 +97,17 @@ namespace Suite.Tests
 			Assert.True(ContextHandler.topBarImage.Height > 1 && ContextHandler.itemSelectImage != null);
 			Assert.Contains("<path>" + Path.Combine(dir, "tree", "a") + "</path>", Scroll.State(dir));
 		}
+
+		[Fact]
+		public void AMissingContextStartsWithTheDefaultsAndListsTheFolder()
+		{
+			string dir = Scroll.Base("<rowHeight>50</rowHeight>");
+			Scroll.Start(dir, "t");
+			ScrollingPane pane = Scroll.Start(dir, "nosuch");
+
+			Assert.Equal(40, ContextHandler.itemHeight);
+			Assert.Equal(new[] { "a", "b", "f10.txt" }, Scroll.Names(pane).Take(3));
+		}
 	}
 
 	public class ScrollerBrowseTests
@@ -224,6 +235,8 @@ namespace Suite.Tests
 		{
 			string dir = Scroll.Base("");
 			ScrollingPane pane = Scroll.Start(dir, "t");
+			Scroll.Key(pane, Keys.Insert);
+			Assert.True(File.Exists(Path.Combine(dir, "actions", "GSlideState_Save.xml")));
 			File.WriteAllText(Path.Combine(dir, "actions", "ActionsCallback.xml"), "<methodCalls>"
 				+ Call("settopbartext", "New title") + Call("changedirectory", Path.Combine(dir, "tree", "a")) + "</methodCalls>");
 

@@ -594,11 +594,12 @@ namespace Scroller
 		    try
 		    {
 		        xmlPath = basePath + "\\context\\" + context + "\\context.xml";
-			    textReader = new XmlTextReader(xmlPath);
+			    textReader = new XmlTextReader(File.OpenRead(xmlPath));
 			    textReader.XmlResolver = null;
 			}
 			catch
 			{
+			    ContextHandler.Init();
 			    return false;
 			}
 
@@ -637,7 +638,7 @@ namespace Scroller
 		    XmlTextReader textReader;
 		    try
 		    {
-			    textReader = new XmlTextReader(basePath + "\\actions\\ActionsCallback.xml");
+			    textReader = new XmlTextReader(File.OpenRead(basePath + "\\actions\\ActionsCallback.xml"));
 			    textReader.XmlResolver = null;
 			}
 			catch
