@@ -348,13 +348,14 @@ namespace Suite.Tests
 			string dir = Scroll.Base("");
 			ScrollingPane pane = Scroll.Start(dir, "t");
 
-			Apply(dir, pane, ScrollerCallbackTests.Call("loadfromjson", "{items:[{\"name\":\"one\",\"body\":\"1\"},{\"name\":\"two\",\"path\":\"/t\"}]}")
+			Apply(dir, pane, ScrollerCallbackTests.Call("loadfromjson", "{items:[{\"name\":\"one\",\"body\":\"1\"},{\"name\":\"two\",\"path\":\"/t\",\"container\":\"true\"}]}")
 				+ "<methodCall><methodName>setrowheight</methodName><params><param><value><int>60</int></value></param></params></methodCall>"
 				+ ScrollerCallbackTests.Call("seteventhandler", "onSweepLeft", "left.sh", "") + ScrollerCallbackTests.Call("showmessage", "Hello")
 				+ ScrollerCallbackTests.Call("setbordercolor", "#00FF00") + ScrollerCallbackTests.Call("deletecallback"));
 			Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 0), ContextHandler.borderColorObject);
 			Assert.Equal(new[] { "one", "two" }, Scroll.Names(pane));
 			Assert.Equal("/t", ((KItem)pane.CurrentKList.kitems[1]).path);
+			Assert.True(((KItem)pane.CurrentKList.kitems[1]).container);
 			Assert.Equal(60, ContextHandler.itemHeight);
 			Assert.Equal("left.sh", ContextHandler.onSweepLeft);
 			Assert.True(GMessage.showMessage && GMessage.message == "Hello");

@@ -944,7 +944,7 @@ namespace Scroller
             		    
             		    try{curItem.mimeType = (string)currentItemProperies["mimetype"];}catch{curItem.mimeType = "text/plain";}
             		    try{curItem.extension = (string)currentItemProperies["extension"];}catch{curItem.extension = "txt";}
-            		    try{curItem.container = (bool)currentItemProperies["container"];}catch{curItem.container = false;}
+            		    try{curItem.container = Convert.ToBoolean(currentItemProperies["container"]);}catch{curItem.container = false;}
             		    try{curItem.body = (string)currentItemProperies["body"].ToString();}catch{curItem.body = "";}
             		    try{curItem.id = (string)currentItemProperies["id"];}catch{curItem.id = "";}
             		    try{curItem.id = (string)currentItemProperies["idref"];}catch{curItem.id = "";}
