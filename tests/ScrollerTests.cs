@@ -147,6 +147,7 @@ namespace Suite.Tests
 			Assert.Equal(1, pane.CurrentKList.selection);
 			Assert.Contains(expected, Scroll.State(dir, file));
 			Assert.Contains(Path.Combine(dir, "tree", "b").Replace("\\", "\\\\"), Scroll.State(dir, file));
+			Assert.DoesNotContain("\";", Scroll.State(dir, file));
 		}
 	}
 

@@ -1083,7 +1083,7 @@ namespace Scroller
             appStateStr += "\"objectTypeFilter\":\"" + filter + "\",";
             try{appStateStr += "\"currentFolder\":\"" + activeDir + "\",";}
             catch{appStateStr += "\"currentFolder\":\"\\\",";}
-            appStateStr += "\"folderHistory\":\"" + historyStr + "\";";
+            appStateStr += "\"folderHistory\":\"" + historyStr + "\",";
             appStateStr += "\"screenX\":\"" + Program.screenX + "\",";
             appStateStr += "\"screenY\":\"" + Program.screenY + "\",";
 		    appStateStr += "}}";
