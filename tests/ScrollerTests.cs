@@ -227,6 +227,28 @@ namespace Suite.Tests
 			typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pane, new object[] { EventArgs.Empty });
 			Assert.Equal("exit open", Scroll.Ran(dir, 2));
 		}
+
+		[Fact]
+		public void OnAShortListAMoveWithNoButtonLeavesAMessageClickAndTapAndHoldAlone()
+		{
+			string dir = Scroll.Base(Scroll.Scripts + "<onTapAndHold>hold.sh</onTapAndHold><onSweepRight>sweep.sh</onSweepRight>"
+				+ "<onMessageClick>open.sh</onMessageClick><messageBackgroundImageName>../default/message.png</messageBackgroundImageName>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			File.WriteAllText(Path.Combine(dir, "actions", "ActionsCallback.xml"), "<methodCalls>" + ScrollerCallbackTests.Call("showmessage", "Hi", "100", "200") + "</methodCalls>");
+			Scroll.Key(pane, Keys.Insert);
+			pane.changeDirectory(Path.Combine(dir, "tree", "a"));
+			Scroll.Tap(pane, 0);
+
+			Scroll.Call(pane, "ScrollingPane_MouseMove", new MouseEventArgs(MouseButtons.None, 0, 300, 240, 0));
+			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(300, 240));
+			Scroll.Call(pane, "ScrollingPane_MouseUp", Scroll.At(300, 240));
+			Assert.Equal("open", Scroll.Ran(dir, 1));
+			Scroll.Call(pane, "ScrollingPane_MouseMove", new MouseEventArgs(MouseButtons.None, 0, 20, Scroll.Row(1), 0));
+			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(20, Scroll.Row(1)));
+			pane.CurrentKList.clickTime = DateTime.Now.AddSeconds(-1.5);
+			Scroll.Call(pane, "ScrollingPane_MouseUp", Scroll.At(20, Scroll.Row(1)));
+			Assert.Equal("open hold", Scroll.Ran(dir, 2));
+		}
 	}
 
 	public class ScrollerCallbackTests

@@ -327,7 +327,7 @@ namespace Scroller
 			if(Program.paused)
 			{
 			}
-			else if(ContextHandler.showTopBar == "true" && currentY > ContextHandler.topBarImage.Height)
+			else if(ContextHandler.showTopBar == "true" && currentY > ContextHandler.topBarImage.Height && e.Button != MouseButtons.None)
 			{
 				CurrentKList.MouseMove(e);
 				this.Refresh();
