@@ -235,6 +235,7 @@ namespace Suite.Tests
 		}
 
 		[Theory]
+		[InlineData("The cat, the CAT.", 0, 0, "CAT", false, 4, "")]
 		[InlineData("The cat, the CAT.", 5, 0, "cat", true, 4, "Search Result: You found 'cat' at the 5. position.")]
 		[InlineData("a cat", 2, 3, "cat", false, 2, "Search Result: You only found 'cat' at the 3. position.")]
 		[InlineData("a cat", 0, 1, "dog", false, 0, "Search Result: 'dog' not found.")]

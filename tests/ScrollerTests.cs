@@ -231,7 +231,7 @@ namespace Suite.Tests
 		[Fact]
 		public void OnAShortListAMoveWithNoButtonLeavesAMessageClickAndTapAndHoldAlone()
 		{
-			string dir = Scroll.Base(Scroll.Scripts + "<onTapAndHold>hold.sh</onTapAndHold><onSweepRight>sweep.sh</onSweepRight>"
+			string dir = Scroll.Base("<onTapAndHold>hold.sh</onTapAndHold><onSweepRight>sweep.sh</onSweepRight>"
 				+ "<onMessageClick>open.sh</onMessageClick><messageBackgroundImageName>../default/message.png</messageBackgroundImageName>");
 			ScrollingPane pane = Scroll.Start(dir, "t");
 			File.WriteAllText(Path.Combine(dir, "actions", "ActionsCallback.xml"), "<methodCalls>" + ScrollerCallbackTests.Call("showmessage", "Hi", "100", "200") + "</methodCalls>");
