@@ -108,7 +108,7 @@ namespace Suite.Tests
 			Assert.Contains("<currentFolder>" + Slide.Tree + "</currentFolder>", Slide.State());
 			Assert.True(Slide.Ran("start"));
 
-			Assert.False(Program.loadContext("missing")); // a context with no context.xml: the defaults
+			Assert.False(Program.loadContext("missing")); // a context with no context.xml is refused and the folder still lists
 			Assert.Equal(names, Slide.Names(new GPane(Slide.Tree)));
 		}
 	}

@@ -82,7 +82,7 @@ namespace Suite.Tests
 			return File.Exists(file) ? File.ReadAllText(file).Replace("\n", " ").Trim() : "";
 		}
 
-		public const string Scripts = "<scriptEngine>ScriptEngine</scriptEngine><defaultScriptExt>sh</defaultScriptExt>";
+		const string Scripts = "<scriptEngine>ScriptEngine</scriptEngine><defaultScriptExt>sh</defaultScriptExt>";
 	}
 
 	public class ScrollerStartTests
