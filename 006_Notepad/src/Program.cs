@@ -8,7 +8,7 @@ namespace Notepad
 {
     static class Program
     {
-        [MTAThread]
+        [STAThread]
         static void Main(string[] args)
         {
             Application.Run(new Form1(args));
