@@ -32,6 +32,20 @@ namespace Suite.Tests
 		}
 
 		[Fact]
+		public void AThumbnailFarSmallerThanATallImageKeepsItsWidth()
+		{
+			string dir = Run.Temp("gimage");
+			string source = Path.Combine(dir, "tall.png"), thumbnail = Path.Combine(dir, "thumb.png");
+			using (Bitmap image = new Bitmap(300, 6000))
+				image.Save(source, ImageFormat.Png);
+
+			Assert.Equal(0, GImageExample.Program.Main(new[] { source, "50", thumbnail })); // 50 is below 1% of 6000
+
+			using (Bitmap made = new Bitmap(thumbnail))
+				Assert.Equal(new Size(2, 50), made.Size);
+		}
+
+		[Fact]
 		public void TheExampleRefusesAFileThatIsNotAnImage()
 		{
 			string dir = Run.Temp("gimage");

@@ -28,8 +28,6 @@ namespace GImage{
 		
 		public static void createThumbnail(string inputPath, string outputPath, int height, int width){
 			Bitmap srcBitmap = null;
-			int zoomw=0;
-			int zoomh=0;
 			//Load the image.
 			try{
 				srcBitmap = new Bitmap(inputPath);
@@ -42,22 +40,22 @@ namespace GImage{
 			int temp = srcBitmap.Width;
 			if (height <= 0)
 			{
-				zoomw = (width*100)/srcBitmap.Width;
-				height = (srcBitmap.Height*zoomw)/100;
+				height = Math.Max(1, (srcBitmap.Height*width)/srcBitmap.Width);
 				dstBitmap = new Bitmap(width, height);
 			}
 			else
 			{
-				zoomh = (height*100)/srcBitmap.Height;
-				width = (srcBitmap.Width*zoomh)/100;
+				width = Math.Max(1, (srcBitmap.Width*height)/srcBitmap.Height);
 				dstBitmap = new Bitmap(width, height);
 			}
 			scaleBitmap(dstBitmap, srcBitmap);
+			srcBitmap.Dispose();
 			try{
 				dstBitmap.Save(outputPath, System.Drawing.Imaging.ImageFormat.Png);
 			} catch {
 				MessageBox.Show("Error saving bitmap : " + outputPath);
 			}
+			dstBitmap.Dispose();
 		}
 		
 		private static void scaleBitmap(Bitmap dest, Bitmap src){			
@@ -75,6 +73,7 @@ namespace GImage{
 				int backcolor = src.GetPixel(0,0).ToArgb();
 				Brush brush = new System.Drawing.SolidBrush(Color.FromArgb(backcolor));
 				graph.FillRectangle(brush, destRectangle);
+				brush.Dispose();
 
 				// Copy a portion of the source picture into the destination picture
 				sourceRectangle.Width = src.Width;
