@@ -54,8 +54,7 @@ namespace POOM
 		public void Sort(string property, bool descending)
 		{
 			int hr = NativeSort(_itfPointer, property, (short)(descending ? -1 : 0));
-
-			// the result of the native sort is not checked
+			ErrorHlp.TestHR(hr);
 		}
 
 		private OutlookItem CreateItem(IntPtr itfPtr)
