@@ -95,6 +95,20 @@ namespace Suite.Tests
 		}
 	}
 
+	public class PoomText
+	{
+		[Fact]
+		public void QuotesAndBackslashesAreEscapedInTheJson()
+		{
+			string dir = Run.Temp("poom");
+			Poom.Store(dir, "[appointment]\nSubject=Say \"hi\"\nStart=" + Poom.Day(0, "09:00") + "\nBody=see C:\\notes\n"
+				+ "[contact]\nFirstName=Anna \"A\"\nLastName=Berg\nBody=x\\y\n");
+
+			Assert.Contains("\"name\":\"Say \\\"hi\\\"\",\"objecttypename\":\"appointment\",\"body\":\"see C:\\\\notes\"", Poom.Main(dir, "appointments", "a.js"));
+			Assert.Contains("\"name\":\"Anna \\\"A\\\", Berg\",\"objecttypename\":\"contact\",\"body\":\"x\\\\y\"", Poom.Main(dir, "contacts", "c.js"));
+		}
+	}
+
 	public class PoomCallbackJob
 	{
 		[Fact]

@@ -9,7 +9,7 @@ using System.IO;
 
 namespace Microsoft.WindowsMobile.PocketOutlook
 {
-	public class OutlookSession
+	public class OutlookSession : IDisposable
 	{
 		ContactFolder contacts = new ContactFolder();
 
@@ -36,6 +36,10 @@ namespace Microsoft.WindowsMobile.PocketOutlook
 		public ContactFolder Contacts
 		{
 			get { return contacts; }
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 
