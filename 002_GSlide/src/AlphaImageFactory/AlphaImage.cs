@@ -28,7 +28,7 @@ namespace AlphaImageFactory
                 blend.BlendFlags = 0;
                 blend.SourceConstantAlpha = (byte)alphaFactor;
                 blend.AlphaFormat = 0x00;
-                AlphaBlend(destinationptr, x, x, y, y, sourceptr, 0, 0, y, y, blend);
+                AlphaBlend(destinationptr, x, y, bmp.Width, bmp.Height, sourceptr, 0, 0, bmp.Width, bmp.Height, blend);
                 buffer.ReleaseHdc(destinationptr);
                 sourceGraphics.ReleaseHdc(sourceptr);
             }
