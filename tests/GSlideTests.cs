@@ -174,6 +174,21 @@ namespace Suite.Tests
 		}
 	}
 
+	public class GSlideMessageTests
+	{
+		[Fact]
+		public void DrawingTheMessageLeavesItsBackgroundImageBlank()
+		{
+			GPane p = Slide.Start("<messageBackgroundImageName>message.png</messageBackgroundImageName>");
+			Slide.Callback(p, Slide.Call("showmessage", "Hello"));
+			Bitmap back = ContextHandler.messageBackgroundImage;
+			using (Bitmap screen = new Bitmap(480, 640))
+			using (Graphics g = Graphics.FromImage(screen))
+				p.gMessage.drawMessage(g);
+			Assert.Equal(0, Enumerable.Range(0, back.Height).Sum(y => Enumerable.Range(0, back.Width).Count(x => back.GetPixel(x, y) != back.GetPixel(0, 0))));
+		}
+	}
+
 	public class GSlideOpenTests
 	{
 		[Fact]

@@ -1,7 +1,7 @@
 /*
  * Draws a translucent message box, centred on the pane unless a position is set, and tests whether
- * a point falls on it. Text is drawn onto the shared background image, which is then alpha-blended
- * onto the target graphics at xpos, ypos.
+ * a point falls on it. Text is drawn onto a copy of the shared background image, which is then
+ * alpha-blended onto the target graphics at xpos, ypos.
  */
 using System.Windows.Forms;
 using System.Drawing;
@@ -36,7 +36,8 @@ namespace GSlide
 			if (message == "") {
 				message = ContextHandler.messageDefaultText;
 			}
-			Graphics g = Graphics.FromImage(ContextHandler.messageBackgroundImage);
+			Bitmap messageImage = new Bitmap(ContextHandler.messageBackgroundImage);
+			Graphics g = Graphics.FromImage(messageImage);
 
 			// A negative position means unset; it is computed once and then kept, e.g. client
 			// width 480 and image width 300 give xpos 90.
@@ -72,9 +73,10 @@ namespace GSlide
 			}
 
 
-				Program.DrawAlpha(eg, ContextHandler.messageBackgroundImage, ContextHandler.messageImageAlphaLevel, xpos, ypos);
+				Program.DrawAlpha(eg, messageImage, ContextHandler.messageImageAlphaLevel, xpos, ypos);
 
 			g.Dispose();
+			messageImage.Dispose();
 
 		}
 	}
