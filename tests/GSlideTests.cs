@@ -258,6 +258,19 @@ namespace Suite.Tests
 		}
 
 		[Fact]
+		public void ThePauseKeyStopsTheTimerAndAgainRestartsIt()
+		{
+			GPane p = Slide.Start("");
+			System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)typeof(GPane).GetField("timer1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p);
+			Slide.Key(p, Keys.Pause);
+			Assert.True(Program.paused);
+			Assert.False(timer.Enabled);
+			Slide.Key(p, Keys.Pause);
+			Assert.False(Program.paused);
+			Assert.True(timer.Enabled);
+		}
+
+		[Fact]
 		public void KeyCommandsRunAnActionOrAnInternalCommand()
 		{
 			GPane p = Slide.Start("<keyCommands>[{\"key\":\"112\",\"action\":\"key.sh\"},{\"key\":\"113\",\"action\":\"gslide.internal.togglemessage\"},"

@@ -826,12 +826,12 @@ namespace GSlide
                     if (Program.paused)
                     {
                         Program.paused = false;
-                        timer1.Enabled = false;
+                        timer1.Enabled = true;
                     }
                     else
                     {
                         Program.paused = true;
-                        timer1.Enabled = true;
+                        timer1.Enabled = false;
                     }
                     break;
                 case "32":
