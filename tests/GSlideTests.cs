@@ -171,6 +171,17 @@ namespace Suite.Tests
 			Slide.Mouse(p, "Up", 10, 220);
 			p.CurrentGList.ScreenUpdateTick();
 			Assert.True(p.CurrentGList.slidingY > dragged);
+			int veloc = p.CurrentGList.veloc;
+			p.CurrentGList.VelocUpdateTick(); // the coast slows down
+			Assert.Equal(veloc - 1, p.CurrentGList.veloc);
+		}
+
+		[Fact]
+		public void AShortListStaysAtTheTopOnAScreenTick()
+		{
+			GPane p = Slide.Start("", "*.dat");
+			p.CurrentGList.ScreenUpdateTick();
+			Assert.Equal(0, p.CurrentGList.slidingY);
 		}
 	}
 

@@ -801,14 +801,14 @@ screenY = Program.screenY;
 		{
 
 			slidingY += veloc;
-			if (slidingY < 0) slidingY = 0;
 			if (slidingY > totalItemHeight+parentContainer.ChromeHeight - height) slidingY = totalItemHeight+parentContainer.ChromeHeight - height;
+			if (slidingY < 0) slidingY = 0;
 			if (veloc != 0) return true;
 			return false;
 		}
 		public bool VelocUpdateTick()
 		{
-			if (totalItemHeight > Program.screenY)
+			if (veloc == 0)
 			{
 			
 				return false;
