@@ -147,6 +147,16 @@ namespace Suite.Tests
 		}
 
 		[Fact]
+		public void MouseDoubleClickSelectsTheRowThatWasPressed()
+		{
+			GPane p = Slide.Start("");
+			Slide.Mouse(p, "Down", 10, 32 + 40 * 2 + 30);
+			Slide.Mouse(p, "Up", 10, 32 + 40 * 2 + 30);
+			p.CurrentGList.MouseDoubleClick();
+			Assert.Equal(2, p.CurrentGList.selection);
+		}
+
+		[Fact]
 		public void AnotherStateFormatIsWrittenInTheContextsSyntax()
 		{
 			GPane p = Slide.Start("<stateFormat>js</stateFormat><stateSyntax>var,gs,st,[],;</stateSyntax>");

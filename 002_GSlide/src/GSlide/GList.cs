@@ -511,7 +511,7 @@ screenY = Program.screenY;
 		
 		public void MouseDoubleClick()
 		{
-			selection = (oldY + slidingY - y)/(itemHeight);
+			selection = (oldY - ContextHandler.topBarHeight + slidingY - y)/(itemHeight);
 	  		if (selection >= 0 && selection < gItems.Count)
 	  		{
 	  			currentSelectionObject = (GItem)gItems[selection];
