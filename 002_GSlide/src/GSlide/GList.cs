@@ -485,7 +485,7 @@ screenY = Program.screenY;
 		  		g.Dispose();
 		  		selection = 0;
 		  		
-		  		if (listItemCount > 0)
+		  		if (gcount > 0)
 		  		{
 						RenderSelection();
 						Program.onListItemSelect((GItem)gItems[selection]);
