@@ -241,7 +241,9 @@ screenY = Program.screenY;
 		  		{
 		  			drawingHeight = height;
 		  		}
+		  		Bitmap oldBitmap = theBitmap;
 		  		theBitmap = new Bitmap(width,drawingHeight);
+		  		oldBitmap.Dispose();
 		  		
 		  		
 		  		Graphics g = Graphics.FromImage(theBitmap);
@@ -482,6 +484,7 @@ screenY = Program.screenY;
 		  		itemBackgroundBrush.Dispose();
 		  		panelBackgroundImageBrush.Dispose();
 		  		itemBackgroundBrush.Dispose();
+		  		sFormat.Dispose();
 		  		g.Dispose();
 		  		selection = 0;
 		  		
@@ -868,7 +871,11 @@ screenY = Program.screenY;
 		  							}
 		  							catch
 		  							{
-		  							
+		  								borderPen.Dispose();
+		  								itemBodyTextBrush.Dispose();
+		  								itemBodyFont.Dispose();
+		  								sf.Dispose();
+		  								g.Dispose();
 		  								return;
 		  							}
 		  							
@@ -973,6 +980,10 @@ screenY = Program.screenY;
 							
 				itemNameFont.Dispose();
 				itemNameBrush.Dispose();
+				borderPen.Dispose();
+				itemBodyTextBrush.Dispose();
+				itemBodyFont.Dispose();
+				sf.Dispose();
 				
 				g.Dispose();
 		}

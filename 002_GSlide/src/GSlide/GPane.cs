@@ -346,6 +346,7 @@ namespace GSlide
 				Program.DrawAlpha(graphics,ContextHandler.pauseImageObject,ContextHandler.pauseImageAlphaLevel,(this.ClientSize.Width-ContextHandler.pauseImageObject.Width)/2,(this.ClientSize.Height - ContextHandler.pauseImageObject.Height)/2 -  ContextHandler.pauseImageObject.Height);
                 
 				graphics.Dispose();
+                imageAttributes.Dispose();
 			}
 			
 		}
@@ -355,7 +356,8 @@ namespace GSlide
                 CurrentGList.Render(backBuffer);
                 if (Program.currentGPane.gMessage.showMessage && ContextHandler.messageBackgroundImageName != "")
                 {
-                    Program.currentGPane.gMessage.drawMessage(Graphics.FromImage(this.backBufferBitmap));
+                    using (Graphics messageGraphics = Graphics.FromImage(this.backBufferBitmap))
+                        Program.currentGPane.gMessage.drawMessage(messageGraphics);
                 }
 
                 if (ContextHandler.showTopBar == "true")
@@ -1002,6 +1004,7 @@ namespace GSlide
 
 			}
 			Program.DrawAlpha(g,imageReplacement,alpha,marginLeft,marginTop);
+			imageReplacement.Dispose();
 		}
 		protected override void Dispose( bool disposing )
 		{
