@@ -24,6 +24,9 @@ namespace GSlide
 			} catch {
 				ContextHandler.topBarImage = new Bitmap(ContextHandler.topBarImageName);
 			}
+			// drawTopBar makes a new buffer at the new image's size
+			if (topBarBufferBitmap != null) topBarBufferBitmap.Dispose();
+			topBarBufferBitmap = null;
 		}
 
 		public void drawTopBar(Graphics eg){
