@@ -511,4 +511,14 @@ namespace Suite.Tests
 			Assert.False(Program.changeDirectory(" "));
 		}
 	}
+
+	public class GSlideWriterTests
+	{
+		[Fact]
+		public void AnActionWhoseEngineCannotStartRunsOnErrorOnceThoughItFailsToo()
+		{
+			Slide.Start("<scriptEngine>missing</scriptEngine><onError>err.sh</onError><onApplicationStart>start.sh</onApplicationStart>");
+			Assert.Contains("<name>faultString</name>", File.ReadAllText(Slide.Actions("gslide.error.xml")));
+		}
+	}
 }

@@ -806,6 +806,7 @@ namespace GSlide
 
 		public static void runActionProcess(string app, string args)
 		{
+			string action = args;
 			if (app.IndexOf(@"\") < 0 && app.IndexOf(@"/") < 0)
 			{
 				app = basePath + @"\actions\ScriptEngines\" + app;
@@ -831,7 +832,7 @@ namespace GSlide
 			catch(Exception error)
 			{
 				writeErrorState("",error,"");
-				if (ContextHandler.onError != "") {
+				if (ContextHandler.onError != "" && action != ContextHandler.onError) {
 					runActionProcess(ContextHandler.scriptEngine,ContextHandler.onError);
 				}
 			}
