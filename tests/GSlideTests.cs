@@ -520,5 +520,15 @@ namespace Suite.Tests
 			Slide.Start("<scriptEngine>missing</scriptEngine><onError>err.sh</onError><onApplicationStart>start.sh</onApplicationStart>");
 			Assert.Contains("<name>faultString</name>", File.ReadAllText(Slide.Actions("gslide.error.xml")));
 		}
+
+		[Fact]
+		public void AnXmlCallbackStringAndLoadFromXmlTakeEachElementsText()
+		{
+			Slide.Start("");
+			Program.handleCallback("<settopbartext>From a string</settopbartext>");
+			Assert.Equal("From a string", ContextHandler.topBarText);
+			Assert.True(Program.loadFromXML("<item><name>one</name><path>/p/1</path></item>"));
+			Assert.Equal("/p/1", Program.callbackList["path"]);
+		}
 	}
 }

@@ -1078,8 +1078,10 @@ namespace GSlide
 					case XmlNodeType.Element: // The node is an element.
 						nodeName = xmlNode.Name;
 						try {
-							string tmpValue = (xmlNode.Value != "")? xmlNode.Value : "null";
-							callbackList.Add(nodeName.ToLower(), tmpValue);
+							string tmpValue = (xmlNode.InnerText != "")? xmlNode.InnerText : "null";
+							ActionCallback elementCallback = new ActionCallback(nodeName);
+							elementCallback.addParameter(new Parameter("",tmpValue));
+							callbackList.Add(nodeName.ToLower(), elementCallback);
 						} catch {}
 						break;
 				}
@@ -1190,7 +1192,7 @@ namespace GSlide
 							try {
 								string nodeValue;
 								if (xmlNode.ChildNodes.Count > 0) {
-									nodeValue = (xmlNode.ChildNodes[1].Value != "")? xmlNode.ChildNodes[1].Value : "null";
+									nodeValue = (xmlNode.ChildNodes[0].Value != "")? xmlNode.ChildNodes[0].Value : "null";
 								} else {
 									nodeValue = (xmlNode.Value != "")? xmlNode.Value : "null";
 								}
