@@ -1546,7 +1546,7 @@ namespace GSlide
 				currentDir = "";
 			}
 
-			jsonString += "{appstate:{";
+			jsonString += "{\"appstate\":{";
 			jsonString += "\"startedAt\":\"0\",";
 
 			jsonString += "\"context\":\"" + context + "\",";
@@ -1564,10 +1564,10 @@ namespace GSlide
 			catch {
 				jsonString += "\"currentFolder\":\"\\\",";
 			}
-			jsonString += "\"folderHistory\":\"" + state + "\";";
+			jsonString += "\"folderHistory\":\"" + state + "\",";
 			
 			jsonString += "\"screenX\":\"" + screenX + "\",";
-			jsonString += "\"screenY\":\"" + screenY + "\",";
+			jsonString += "\"screenY\":\"" + screenY + "\"";
 			jsonString += "}}";
 			
 			jsonString = jsonString.Replace(@"\",@"\\");
@@ -1588,13 +1588,11 @@ namespace GSlide
 				currentDir = "";
 			}
 
-			jsonString += "{items:[";
-			foreach ( GItem item in contextList ) {
-				jsonString += item.ToJSONString();
+			jsonString += "{\"items\":[";
+			foreach ( GItem item in currentGPane.CurrentGList.gItems ) {
+				jsonString += item.ToJSONString() + ",";
 			}
-			jsonString += "]}";
-			
-			jsonString = jsonString.Replace(@"\",@"\\");
+			jsonString = jsonString.TrimEnd(',') + "]}";
 			
 			return jsonString;
 		}
@@ -1602,7 +1600,7 @@ namespace GSlide
 		public static string HashToJSONString(Hashtable hash)
 		{
 			string jsonString = "";
-			jsonString += "{items:[";
+			jsonString += "{\"items\":[";
 			
 			foreach( DictionaryEntry de in hash )
 			{
@@ -1612,7 +1610,7 @@ namespace GSlide
 				jsonString += "\"},";
 			}
 			
-			jsonString += "]}";
+			jsonString = jsonString.TrimEnd(',') + "]}";
 			
 			jsonString = jsonString.Replace(@"\",@"\\");
 			return jsonString;
