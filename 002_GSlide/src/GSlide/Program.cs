@@ -419,10 +419,10 @@ namespace GSlide
 							callbackValue = currentCallback.getParameter(0).paramValue.ToString();
 							if (callbackValue.Length > 1) {
 								try {
+									ArrayList newRightMenuItems = JSONtoHash(callbackValue);
 									ContextHandler.rightMenuItemsString = "";
 									ContextHandler.rightMenuItems.Clear();
 									ContextHandler.rightMenuItems.TrimToSize();
-									ArrayList newRightMenuItems = JSONtoHash(callbackValue);
 									ContextHandler.rightMenuItemsString = callbackValue;
 									ContextHandler.rightMenuItems = newRightMenuItems;
 									try {
@@ -969,6 +969,7 @@ namespace GSlide
 				return false;
 			}
 
+			try {
 			while (reader.Read())
 			{
 				switch (reader.NodeType)
@@ -1056,7 +1057,9 @@ namespace GSlide
 				}//end switch
 			}//end while loop
                                             
-		reader.Close();
+			} finally {
+				reader.Close();
+			}
 		return true;
 		}//end method
 		
@@ -1251,7 +1254,7 @@ namespace GSlide
                     
                     currentPosition = 1;
                     lastPosition = 1;
-                    while (lastPosition + 4 < containerNameArray.Length)
+                    while (lastPosition + 4 <= containerNameArray.Length)
                     {
                     	lastPosition = currentPosition + 2;
                     	dictionary.Add(containerNameArray.GetValue(currentPosition).ToString().ToLower(), containerNameArray.GetValue(lastPosition).ToString());
@@ -1444,19 +1447,19 @@ namespace GSlide
 			xmlString += "<context>" + context + "</context>";
 			xmlString += "<basePath>" + basePath + "</basePath>";
 			try {
-				xmlString += "<virtualRootPath>" + directoryCache[0] + "</virtualRootPath>";
+				xmlString += "<virtualRootPath>" + System.Security.SecurityElement.Escape((string)directoryCache[0]) + "</virtualRootPath>";
 			}
 			catch {
 				xmlString += "<virtualRootPath>\\</virtualRootPath>";
 			}
 			xmlString += "<fileTypeFilter>" + filter + "</fileTypeFilter>";
 			try {
-				xmlString += "<currentFolder>" + currentDir + "</currentFolder>";
+				xmlString += "<currentFolder>" + System.Security.SecurityElement.Escape(currentDir) + "</currentFolder>";
 			}
 			catch {
 				xmlString += "<currentFolder>\\</currentFolder>";
 			}
-			xmlString += "<folderHistory>" + state + "</folderHistory>";
+			xmlString += "<folderHistory>" + System.Security.SecurityElement.Escape(state) + "</folderHistory>";
 			
 			xmlString += "<screenX>" + screenX + "</screenX>";
 			xmlString += "<screenY>" + screenY + "</screenY>";
