@@ -166,6 +166,9 @@ namespace Suite.Tests
 			Assert.True(dragged > 100);
 			Assert.True(list.ScreenUpdateTick());
 			Assert.True(list.slidingY > dragged);
+			int coasting = list.veloc;
+			list.VelocUpdateTick();
+			Assert.Equal(coasting - 1, list.veloc);
 		}
 
 		[Fact]

@@ -836,12 +836,8 @@ namespace Scroller
 		// Return True if screen needs to be updated
 		public bool VelocUpdateTick()
 		{
-			// Friction step: veloc moves one unit toward zero per tick, but only when the content
-			// height does not exceed the screen height; it returns false in every case.
-			if (totalItemHeight > Program.screenY)
-			{
-				return false;
-			}
+			// Friction step: veloc moves one unit toward zero per tick; it returns false in every
+			// case.
 			if ( veloc < 0 ) veloc++;
 			if ( veloc > 0 ) veloc--;
 
