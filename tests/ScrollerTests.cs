@@ -215,6 +215,7 @@ namespace Suite.Tests
 			Scroll.Call(pane, "ScrollingPane_MouseUp", Scroll.At(100, Scroll.Row(3)));
 			Assert.Equal("start bar sweep", Scroll.Ran(dir, 3));
 			pane.CurrentKList.MouseDown(Scroll.At(100, Scroll.Row(4)));
+			pane.CurrentKList.MouseMove(Scroll.At(102, Scroll.Row(4) + 3));
 			pane.CurrentKList.clickTime = DateTime.Now.AddSeconds(-1.5);
 			pane.CurrentKList.MouseUp(Scroll.At(100, Scroll.Row(4)));
 			Assert.Equal("start bar sweep hold", Scroll.Ran(dir, 4));

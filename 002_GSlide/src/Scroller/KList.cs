@@ -646,8 +646,9 @@ namespace Scroller
 			// only cancel velocity ( X velocity for item drag, Y for scroll )
 			oldX = e.X;
 			oldY = e.Y;
-			// Absolute start y; MouseMove measures vertical travel from it.
+			// Absolute start x and y; MouseMove measures horizontal and vertical travel from them.
 			oldPosY = (oldY>0)?oldY:-oldY;
+			oldPosX = (oldX>0)?oldX:-oldX;
 
 			// for sweeping
 			this.sweepXStart = e.X;
