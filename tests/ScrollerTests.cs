@@ -389,4 +389,27 @@ namespace Suite.Tests
 			Assert.False(File.Exists(Path.Combine(dir, "actions", "ActionsCallback.xml")));
 		}
 	}
+
+	public class ScrollerDrawTests
+	{
+		[Fact]
+		public void WithTheTopBarHiddenTheListIsDrawnFromTheTopTapsSelectTheRowUnderThePointerAndDragsScroll()
+		{
+			ScrollingPane pane = Scroll.Start(Scroll.Base("<showTopBar>false</showTopBar><topBarImageName>../default/topbar.png</topBarImageName>"), "t");
+			var screen = new System.Drawing.Bitmap(Program.screenX, Program.screenY);
+			using (var g = System.Drawing.Graphics.FromImage(screen))
+			{
+				g.Clear(System.Drawing.Color.Magenta);
+				typeof(ScrollingPane).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pane, new object[] { new PaintEventArgs(g, new System.Drawing.Rectangle(0, 0, screen.Width, screen.Height)) });
+			}
+			Assert.NotEqual(System.Drawing.Color.Magenta.ToArgb(), screen.GetPixel(300, 5).ToArgb());
+
+			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(20, ContextHandler.itemHeight + 5));
+			Scroll.Call(pane, "ScrollingPane_MouseUp", Scroll.At(20, ContextHandler.itemHeight + 5));
+			Assert.Equal(1, pane.CurrentKList.selection);
+			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(100, 400));
+			for (int y = 380; y >= 200; y -= 30) Scroll.Call(pane, "ScrollingPane_MouseMove", Scroll.At(100, y));
+			Assert.True(pane.CurrentKList.slidingY > 100);
+		}
+	}
 }

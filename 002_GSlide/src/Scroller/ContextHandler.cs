@@ -58,7 +58,7 @@ namespace Scroller
 			string folder = G.ContextFolder(Program.basePath, Program.context);
 
 			fullScreen = G.Setting(c, "fullScreen", "true");
-			// Scroller drags its list only under a shown top bar (ScrollingPane_MouseMove)
+			// Scroller shows its top bar unless the context says false (GSlide's default hides it)
 			showTopBar = G.Setting(c, "showTopBar", "true");
 			showBottomPanel = G.Setting(c, "showBottomPanel", "true");
 			leftMenuLabel = G.Setting(c, "leftMenuLabel", "Exit");

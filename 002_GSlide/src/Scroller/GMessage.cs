@@ -15,7 +15,7 @@ namespace Scroller
 
         public static bool clientOnMessage(int clientX, int clientY)
         {
-            int buttonPanelYStart = ypos + ContextHandler.topBarImage.Height;
+            int buttonPanelYStart = ypos + ((ContextHandler.showTopBar == "true") ? ContextHandler.topBarImage.Height : 0);
 
             if (clientX > xpos && clientX < xpos + ContextHandler.messageBackgroundImage.Width)
             {

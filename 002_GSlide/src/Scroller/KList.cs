@@ -674,9 +674,9 @@ namespace Scroller
 				int yOffset = 0;
 				try
 				{
-					// Rows are counted from below the top bar image; if that image is not set, the
-					// access throws and the raw y is used.
-					yOffset = e.Y - ContextHandler.topBarImage.Height;
+					// Rows are counted from below a shown top bar's image; with the top bar hidden,
+					// or if that image is not set and the access throws, the raw y is used.
+					yOffset = (ContextHandler.showTopBar == "true") ? e.Y - ContextHandler.topBarImage.Height : e.Y;
 				}
 				catch{ yOffset = e.Y; }
 

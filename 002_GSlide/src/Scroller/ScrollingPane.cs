@@ -327,7 +327,7 @@ namespace Scroller
 			if(Program.paused)
 			{
 			}
-			else if(ContextHandler.showTopBar == "true" && currentY > ContextHandler.topBarImage.Height && e.Button != MouseButtons.None)
+			else if((ContextHandler.showTopBar != "true" || currentY > ContextHandler.topBarImage.Height) && e.Button != MouseButtons.None)
 			{
 				CurrentKList.MouseMove(e);
 				this.Refresh();
@@ -431,7 +431,7 @@ namespace Scroller
 				GMessage.drawMessage(Graphics.FromImage(backBufferBitmap));
 			}
 
-			if(ContextHandler.topBarImageName == "")
+			if(ContextHandler.topBarImageName == "" || ContextHandler.showTopBar != "true")
 			{
 				
 				e.Graphics.DrawImage(backBufferBitmap,0,0);
