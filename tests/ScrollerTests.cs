@@ -392,6 +392,8 @@ namespace Suite.Tests
 
 	public class ScrollerDrawTests
 	{
+		static byte[] Bytes(System.Drawing.Bitmap b) { var m = new MemoryStream(); b.Save(m, System.Drawing.Imaging.ImageFormat.Bmp); return m.ToArray(); }
+
 		[Fact]
 		public void WithTheTopBarHiddenTheListIsDrawnFromTheTopTapsSelectTheRowUnderThePointerAndDragsScroll()
 		{
@@ -410,6 +412,28 @@ namespace Suite.Tests
 			Scroll.Call(pane, "ScrollingPane_MouseDown", Scroll.At(100, 400));
 			for (int y = 380; y >= 200; y -= 30) Scroll.Call(pane, "ScrollingPane_MouseMove", Scroll.At(100, y));
 			Assert.True(pane.CurrentKList.slidingY > 100);
+		}
+
+		[Fact]
+		public void ANewMessageTextReplacesTheOldOneAndAnImageIsDrawnWholeWithItsKeyColourLeftOut()
+		{
+			ScrollingPane pane = Scroll.Start(Scroll.Base("<messageBackgroundImageName>../default/message.png</messageBackgroundImageName>"), "t");
+			var once = new System.Drawing.Bitmap(Program.screenX, Program.screenY);
+			var twice = new System.Drawing.Bitmap(Program.screenX, Program.screenY);
+			foreach (var step in new[] { Tuple.Create("Bye", once), Tuple.Create("Hello", twice), Tuple.Create("Bye", twice) })
+			{
+				GMessage.message = step.Item1;
+				using (var g = System.Drawing.Graphics.FromImage(step.Item2)) GMessage.drawMessage(g);
+			}
+			Assert.Equal(Bytes(once), Bytes(twice));
+
+			var image = new System.Drawing.Bitmap(4, 4);
+			using (var g = System.Drawing.Graphics.FromImage(image)) g.Clear(System.Drawing.Color.Red);
+			image.SetPixel(0, 0, System.Drawing.Color.White);
+			var target = new System.Drawing.Bitmap(20, 20);
+			using (var g = System.Drawing.Graphics.FromImage(target)) { g.Clear(System.Drawing.Color.Blue); pane.drawTransImage(g, image, 10, 10, 255); }
+			Assert.Equal(System.Drawing.Color.Blue.ToArgb(), target.GetPixel(10, 10).ToArgb());
+			Assert.Equal(System.Drawing.Color.Red.ToArgb(), target.GetPixel(13, 13).ToArgb());
 		}
 	}
 }

@@ -36,7 +36,9 @@ namespace Scroller
                 message = ContextHandler.messageText;
             }
 
-            Graphics buffer = Graphics.FromImage(ContextHandler.messageBackgroundImage);
+            // The text goes on a copy, so the shared background image stays blank for the next draw.
+            Bitmap background = new Bitmap(ContextHandler.messageBackgroundImage);
+            Graphics buffer = Graphics.FromImage(background);
             
 
             if (xpos < 0)
@@ -70,8 +72,9 @@ namespace Scroller
                 f.Dispose();
             }
 
-            eg.DrawImage(ContextHandler.messageBackgroundImage, xpos, ypos);
+            eg.DrawImage(background, xpos, ypos);
             buffer.Dispose();
+            background.Dispose();
 
         }
 

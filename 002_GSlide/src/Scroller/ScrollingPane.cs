@@ -261,7 +261,8 @@ namespace Scroller
 			ImageAttributes imageAttr = new ImageAttributes();
 			Color transparentColor = Program.GetTransparentColor(image);
 			imageAttr.SetColorKey(transparentColor,transparentColor);
-			g.DrawImage(image,new Rectangle(x,y,image.Width,image.Height), x,y, image.Width,image.Height, GraphicsUnit.Pixel, imageAttr);
+			g.DrawImage(image,new Rectangle(x,y,image.Width,image.Height), 0,0, image.Width,image.Height, GraphicsUnit.Pixel, imageAttr);
+			imageAttr.Dispose();
 		}
 
 		public void drawPauseImage()
