@@ -435,5 +435,15 @@ namespace Suite.Tests
 			Assert.Equal(System.Drawing.Color.Blue.ToArgb(), target.GetPixel(10, 10).ToArgb());
 			Assert.Equal(System.Drawing.Color.Red.ToArgb(), target.GetPixel(13, 13).ToArgb());
 		}
+
+		[Fact]
+		public void ADoubleClickBelowTheLastRowOfAShortListIsIgnored()
+		{
+			string dir = Scroll.Base("");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			pane.changeDirectory(Path.Combine(dir, "tree", "a"));
+			pane.CurrentKList.MouseDown(Scroll.At(20, Scroll.Row(5)));
+			Assert.Null(Record.Exception(() => pane.CurrentKList.MouseDoubleClick()));
+		}
 	}
 }

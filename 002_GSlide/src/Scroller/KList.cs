@@ -503,15 +503,15 @@ namespace Scroller
 		/// <summary>
 		/// Maps the last pointer y to a row as (oldY + slidingY - y) / itemHeight, e.g. oldY 100,
 		/// slidingY 64, y 20 and itemHeight 32 give row 4. C# division truncates toward zero, so a
-		/// point up to one row above the list still maps to row 0, and only a negative row
-		/// re-reports currentSelectionObject.
+		/// point up to one row above the list still maps to row 0, and a row outside the list
+		/// re-reports currentSelectionObject if there is one (a press outside the list clears it).
 		/// </summary>
 		public void MouseDoubleClick()
 		{
 			selection = (oldY + slidingY - y) / itemHeight;
-			if ( selection < 0 )
+			if ( selection < 0 || selection >= kitems.Count )
 			{
-				Program.onListItemSelect(currentSelectionObject);
+				if (currentSelectionObject != null) { Program.onListItemSelect(currentSelectionObject); }
 			}
 			else
 			{
