@@ -42,6 +42,7 @@ namespace Scroller
             Bitmap old_image = new Bitmap(FileName);
              
             scaleBitmap(new_image, old_image);
+            old_image.Dispose();
 
 
             string newPath = outputPath + "\\" + Path.GetFileNameWithoutExtension(FileName) + ".jpg";
@@ -54,6 +55,7 @@ namespace Scroller
             {
                 MessageBox.Show("Error saving bitmap : " + newPath);
             }
+            new_image.Dispose();
 
 
         }
@@ -72,6 +74,7 @@ namespace Scroller
                 Brush aBrush = new SolidBrush(Color.White);
 
                 g.FillRectangle(aBrush, dstRect);
+                aBrush.Dispose();
 
                 srcRect.Width = src.Width;
                 srcRect.Height = src.Height;
