@@ -171,9 +171,9 @@ namespace Scroller
 			this.y = y;
 			ValidXArea = screenY - itemHeight * 2;
 
-			// Integer division happens before the multiplication: width 240 and rightRegionWidth
-			// 20 give 240 / 100 = 2, then 2 * 20 = 40, leaving a dragArea of 200.
-			rightClickArea = this.width / 100 * ContextHandler.rightRegionWidth;
+			// rightRegionWidth is a percentage of the width: width 240 and rightRegionWidth 20
+			// give 240 * 20 / 100 = 48, leaving a dragArea of 192.
+			rightClickArea = this.width * ContextHandler.rightRegionWidth / 100;
 			dragArea = this.width - rightClickArea;
 			
 			// Create Icon canvas
@@ -279,6 +279,7 @@ namespace Scroller
 				int rwidth = totalItemHeight;
 				if (rwidth<height){ rwidth = height; }
 
+				theBitmap.Dispose();
 				theBitmap = new Bitmap(width, rwidth);
 				Graphics gx2 = Graphics.FromImage(theBitmap);
 				
@@ -334,7 +335,7 @@ namespace Scroller
 					int setting_ItemShadowHeight = itemHeight;
 
 					item.YPos = posY;
-					item.YPos = bitmapMarginLeft;
+					item.XPos = bitmapMarginLeft;
 
 					// override itemMarginLeft if icons are hidden
 					if (ContextHandler.hideIcons == "true")
@@ -899,6 +900,7 @@ namespace Scroller
 					catch
 					{
 						// we got an error opening the object
+						sb.Dispose();
 						return;
 					}
 				}
@@ -964,6 +966,9 @@ namespace Scroller
 
 			setting_ItemFont.Dispose();
 			setting_ItemBrush.Dispose();
+			setting_BodyFont.Dispose();
+			setting_BodyBrush.Dispose();
+			sf.Dispose();
 			sb.Dispose();
 		}
 

@@ -271,8 +271,10 @@ namespace Scroller
 			Color transparentColor = Program.GetTransparentColor(ContextHandler.pauseImageObject);
 			imageAttr.SetColorKey(transparentColor,transparentColor);
 			Graphics g = Graphics.FromImage(backBufferBitmap);
-			g.DrawImage(ContextHandler.pauseImageObject,(this.ClientSize.Width-ContextHandler.pauseImageObject.Width)/2,(this.ClientSize.Height-ContextHandler.pauseImageObject.Height)/2-ContextHandler.pauseImageObject.Height);
+			g.DrawImage(ContextHandler.pauseImageObject,new Rectangle((this.ClientSize.Width-ContextHandler.pauseImageObject.Width)/2,(this.ClientSize.Height-ContextHandler.pauseImageObject.Height)/2-ContextHandler.pauseImageObject.Height,ContextHandler.pauseImageObject.Width,ContextHandler.pauseImageObject.Height),
+				0,0,ContextHandler.pauseImageObject.Width,ContextHandler.pauseImageObject.Height,GraphicsUnit.Pixel,imageAttr);
 			g.Dispose();
+			imageAttr.Dispose();
 		}
 
 
@@ -429,7 +431,7 @@ namespace Scroller
 
 			if(GMessage.showMessage)
 			{
-				GMessage.drawMessage(Graphics.FromImage(backBufferBitmap));
+				GMessage.drawMessage(backBuffer);
 			}
 
 			if(ContextHandler.topBarImageName == "" || ContextHandler.showTopBar != "true")
@@ -783,6 +785,9 @@ namespace Scroller
 				{
 					components.Dispose();
 				}
+				backBuffer.Dispose();
+				backBufferBitmap.Dispose();
+				messageBackground.Dispose();
 			}
 			base.Dispose( disposing );
 		}
