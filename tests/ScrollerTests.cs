@@ -446,4 +446,19 @@ namespace Suite.Tests
 			Assert.Null(Record.Exception(() => pane.CurrentKList.MouseDoubleClick()));
 		}
 	}
+
+	public class ScrollerStateAndCallbackFormatTests
+	{
+		[Theory]
+		[InlineData("true", "<methodCalls><methodCall><methodName>settopbartext</methodName><params><param><value><string>by string</string></value></param></params></methodCall>"
+			+ "<methodCall><methodName>setrowheight</methodName><params><param><value><int>60</int></value></param></params></methodCall></methodCalls>")]
+		[InlineData("false", "{methodCalls:[{\"settopbartext\":\"by string\",\"setrowheight\":\"60\"}]}")]
+		public void ACallbackStringRunsItsMethodCallsInTheOutputFormat(string outputAsXML, string callback)
+		{
+			Scroll.Start(Scroll.Base("<outputAsXML>" + outputAsXML + "</outputAsXML>"), "t");
+			Program.handleCallback(callback);
+			Assert.Equal("by string", ContextHandler.topBarText);
+			Assert.Equal(60, ContextHandler.itemHeight);
+		}
+	}
 }

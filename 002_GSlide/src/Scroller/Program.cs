@@ -735,11 +735,17 @@ namespace Scroller
 				{
 					case XmlNodeType.Element: // The node is an element.
 						currentNodeName = xn.Name;
-						try
+						foreach (XmlNode call in xn.SelectNodes("descendant-or-self::methodCall"))
 						{
-						    string currentValue = xn.Value != "" ? xn.Value : "null";
-						    callbackList.Add(currentNodeName.ToLower(), currentValue);
-						}catch{}
+						    try
+						    {
+						        string currentValue = call["methodName"].InnerText != "" ? call["methodName"].InnerText : "null";
+						        ActionCallback currentAction = new ActionCallback(currentValue);
+						        foreach (XmlNode param in call.SelectNodes("params/param"))
+						            currentAction.addParameter(new Parameter("", param.InnerText != "" ? param.InnerText : "null"));
+						        callbackList.Add(currentValue + callbackList.Count, currentAction);
+						    }catch{}
+						}
 						
 						break;
                     default:
@@ -754,9 +760,12 @@ namespace Scroller
 		{
 		    try
 		    {
-		        callbackList = Program.JSONtoHash(json);
-		        
-		        
+		        foreach(DictionaryEntry entry in Program.JSONtoHash(json))
+		        {
+		            ActionCallback currentAction = new ActionCallback((string)entry.Key);
+		            currentAction.addParameter(new Parameter("", (string)entry.Value));
+		            callbackList.Add((string)entry.Key + callbackList.Count, currentAction);
+		        }
 		        return true;
 		    }catch{return false;}
 		}
@@ -930,7 +939,7 @@ namespace Scroller
                     int i,j;
         			propertyCell = itemString.Split(delimiter.ToCharArray());
         			i = 1; j = 1;
-        			while(j+4 < propertyCell.Length){
+        			while(i+2 < propertyCell.Length){
         			    j = i + 2;
         			    currentItemProperies.Add(propertyCell.GetValue(i).ToString().ToLower(),propertyCell.GetValue(j).ToString());
         			    i = j + 2;
@@ -992,9 +1001,9 @@ namespace Scroller
                     int i,j;
         			propertyCell = itemString.Split(delimiter.ToCharArray());
         			i = 1; j = 1;
-        			while(j+4 < propertyCell.Length){
+        			while(i+2 < propertyCell.Length){
         			    j = i + 2;
-        			    currentItemProperies.Add(propertyCell.GetValue(i).ToString().ToLower(),propertyCell.GetValue(j).ToString().ToLower());
+        			    currentItemProperies.Add(propertyCell.GetValue(i).ToString().ToLower(),propertyCell.GetValue(j).ToString());
         			    i = j + 2;
         			}
             		
