@@ -460,5 +460,21 @@ namespace Suite.Tests
 			Assert.Equal("by string", ContextHandler.topBarText);
 			Assert.Equal(60, ContextHandler.itemHeight);
 		}
+
+		[Fact]
+		public void AMalformedContextStartsWithTheDefaultsAndAMalformedCallbackFileAppliesNothing()
+		{
+			string dir = Scroll.Base("<rowHeight>50</rowHeight>");
+			Directory.CreateDirectory(Path.Combine(dir, "context", "bad"));
+			File.WriteAllText(Path.Combine(dir, "context", "bad", "context.xml"), "<context><rowHeight>60</rowHeight>");
+			ScrollingPane pane = Scroll.Start(dir, "bad");
+			Assert.Equal(40, ContextHandler.itemHeight);
+
+			string title = ContextHandler.topBarText;
+			File.WriteAllText(Path.Combine(dir, "actions", "ActionsCallback.xml"), "<methodCalls>" + ScrollerCallbackTests.Call("settopbartext", "Half"));
+			Scroll.Key(pane, Keys.Insert);
+			Assert.Equal(title, ContextHandler.topBarText);
+			Assert.True(File.Exists(Path.Combine(dir, "actions", "GSlideState_Save.xml")));
+		}
 	}
 }

@@ -605,24 +605,35 @@ namespace Scroller
 
 			// Read the XML file
 			string currentNodeName = "";
-			while (textReader.Read())
-		    {
-				switch (textReader.NodeType)
-				{
-					case XmlNodeType.Element: // The node is an element.
-						currentNodeName = textReader.Name;
-						try {
-                            if(textReader.Depth > 0) textReader.Read();
-                            string node = textReader.Value != "" ? textReader.Value : "";
-						    contextList.Add(currentNodeName, node);
-						} catch {}
-						break;
-				}
-		    }
+			try
+			{
+				while (textReader.Read())
+			    {
+					switch (textReader.NodeType)
+					{
+						case XmlNodeType.Element: // The node is an element.
+							currentNodeName = textReader.Name;
+							try {
+                                if(textReader.Depth > 0) textReader.Read();
+                                string node = textReader.Value != "" ? textReader.Value : "";
+							    contextList.Add(currentNodeName, node);
+							} catch {}
+							break;
+					}
+			    }
+			}
+			catch (XmlException)
+			{
+			    contextList.Clear();
+			    ContextHandler.Init();
+			    return false;
+			}
+			finally
+			{
+			    textReader.Close();
+			}
 		    
 		    ContextHandler.Init();
-		    
-		    textReader.Close();
 		    
 		    try
 		    {
@@ -650,65 +661,75 @@ namespace Scroller
 			string currentNodeName = "";
 			string currentValue = "";
 			ActionCallback currentAction = new ActionCallback("");
-			while (textReader.Read())
-		    {
-				switch (textReader.NodeType)
-				{
-					case XmlNodeType.Element: // The node is an element.
-						currentNodeName = textReader.Name;
-						switch(currentNodeName.ToLower())
-						{
-						    case "methodcall":
-						        break;
-						    case "methodname":
-						        if(textReader.Depth > 0) textReader.Read();
-						        currentValue = textReader.Value != "" ? textReader.Value : "null";
-						        string callbackKey = currentValue + callbackList.Count;
-						        callbackList.Add(callbackKey, new ActionCallback(currentValue));
-						        currentAction = (ActionCallback)callbackList[callbackKey];
-						        break;
-						    case "params":
-						        break;
-						    case "param":
-						        currentAction.addParameter(new Parameter("",""));
-						        break;
-						    case "value":
-						        break;
-						    case "string":
-						        if(textReader.Depth > 0)
-						        {
-						            try{
-    						            textReader.Read();
-    						            currentValue = textReader.Value != "" ? textReader.Value : "null";
-						                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
-						            }catch
-						            {
-						                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = "Parse error";
-						            }
-						        }
-						        break;
-						    case "int":
-						        if(textReader.Depth > 0)
-						        {
-						            textReader.Read();
-						            currentValue = textReader.Value != "" ? textReader.Value : "null";
-						            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
-						        }
-						        break;
-						    case "long":
-						        if(textReader.Depth > 0)
-						        {
-						            textReader.Read();
-						            currentValue = textReader.Value != "" ? textReader.Value : "null";
-						            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
-						        }
-						        break;
-						}
-						break;
-				}
-		    }
-		    
-		    textReader.Close();
+			try
+			{
+				while (textReader.Read())
+			    {
+					switch (textReader.NodeType)
+					{
+						case XmlNodeType.Element: // The node is an element.
+							currentNodeName = textReader.Name;
+							switch(currentNodeName.ToLower())
+							{
+							    case "methodcall":
+							        break;
+							    case "methodname":
+							        if(textReader.Depth > 0) textReader.Read();
+							        currentValue = textReader.Value != "" ? textReader.Value : "null";
+							        string callbackKey = currentValue + callbackList.Count;
+							        callbackList.Add(callbackKey, new ActionCallback(currentValue));
+							        currentAction = (ActionCallback)callbackList[callbackKey];
+							        break;
+							    case "params":
+							        break;
+							    case "param":
+							        currentAction.addParameter(new Parameter("",""));
+							        break;
+							    case "value":
+							        break;
+							    case "string":
+							        if(textReader.Depth > 0)
+							        {
+							            try{
+        						            textReader.Read();
+        						            currentValue = textReader.Value != "" ? textReader.Value : "null";
+							                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
+							            }catch
+							            {
+							                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = "Parse error";
+							            }
+							        }
+							        break;
+							    case "int":
+							        if(textReader.Depth > 0)
+							        {
+							            textReader.Read();
+							            currentValue = textReader.Value != "" ? textReader.Value : "null";
+							            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
+							        }
+							        break;
+							    case "long":
+							        if(textReader.Depth > 0)
+							        {
+							            textReader.Read();
+							            currentValue = textReader.Value != "" ? textReader.Value : "null";
+							            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
+							        }
+							        break;
+							}
+							break;
+					}
+			    }
+			}
+			catch
+			{
+			    callbackList.Clear();
+			    return false;
+			}
+			finally
+			{
+			    textReader.Close();
+			}
 		    
 		    return true;
 		}
