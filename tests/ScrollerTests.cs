@@ -476,5 +476,24 @@ namespace Suite.Tests
 			Assert.Equal(title, ContextHandler.topBarText);
 			Assert.True(File.Exists(Path.Combine(dir, "actions", "GSlideState_Save.xml")));
 		}
+
+		[Fact]
+		public void TheXmlStateEscapesNamesAndKeepsAJsonItemsIdAndIdRef()
+		{
+			string dir = Scroll.Base(""), folder = Path.Combine(dir, "tree", "a&b");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "x<y.txt"), "");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			pane.changeDirectory(folder);
+			Scroll.Tap(pane, 0);
+			System.Xml.XmlDocument state = new System.Xml.XmlDocument();
+			state.LoadXml("<s>" + Scroll.State(dir) + "</s>");
+			Assert.Equal("x<y.txt", state.SelectSingleNode("/s/item/name").InnerText);
+			Assert.Equal(folder, state.SelectSingleNode("/s/appState/currentFolder").InnerText);
+
+			Program.handleCallback("<methodCalls>" + ScrollerCallbackTests.Call("loadfromjson", "{items:[{\"name\":\"one\",\"id\":\"7\",\"idref\":\"3\"}]}") + "</methodCalls>");
+			Scroll.Tap(pane, 0);
+			Assert.Contains("<id>7</id><name>one</name><body></body><parentId></parentId><idRef>3</idRef>", Scroll.State(dir));
+		}
 	}
 }

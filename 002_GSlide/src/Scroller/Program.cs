@@ -977,7 +977,7 @@ namespace Scroller
             		    try{curItem.container = Convert.ToBoolean(currentItemProperies["container"]);}catch{curItem.container = false;}
             		    try{curItem.body = (string)currentItemProperies["body"].ToString();}catch{curItem.body = "";}
             		    try{curItem.id = (string)currentItemProperies["id"];}catch{curItem.id = "";}
-            		    try{curItem.id = (string)currentItemProperies["idref"];}catch{curItem.id = "";}
+            		    try{curItem.idRef = (string)currentItemProperies["idref"];}catch{curItem.idRef = "";}
             		    try{curItem.parentId = (string)currentItemProperies["parentid"];}catch{curItem.parentId = "";}
             		    try{curItem.childIdList = (string)currentItemProperies["childidlist"];}catch{curItem.parentId = "";}
             		    try{curItem.objectTypeName = (string)currentItemProperies["objecttypename"];}catch{curItem.objectTypeName = "";}
@@ -1072,15 +1072,15 @@ namespace Scroller
             }catch{activeDir = "";}
 		    appStateStr += "<appState>";
 		    appStateStr += "<startedAt></startedAt>";
-		    appStateStr += "<context>" + context + "</context>";
-		    appStateStr += "<basePath>" + basePath + "</basePath>";
+		    appStateStr += "<context>" + System.Security.SecurityElement.Escape(context) + "</context>";
+		    appStateStr += "<basePath>" + System.Security.SecurityElement.Escape(basePath) + "</basePath>";
             try
-            {    appStateStr += "<virtualRootPath>" + directoryCache[0] + "</virtualRootPath>";}
+            {    appStateStr += "<virtualRootPath>" + System.Security.SecurityElement.Escape((string)directoryCache[0]) + "</virtualRootPath>";}
             catch{appStateStr += "<virtualRootPath>\\</virtualRootPath>";}
-            appStateStr += "<fileTypeFilter>" + filter + "</fileTypeFilter>";
-            try{appStateStr += "<currentFolder>" + activeDir + "</currentFolder>";}
+            appStateStr += "<fileTypeFilter>" + System.Security.SecurityElement.Escape(filter) + "</fileTypeFilter>";
+            try{appStateStr += "<currentFolder>" + System.Security.SecurityElement.Escape(activeDir) + "</currentFolder>";}
             catch{appStateStr += "<currentFolder>\\</currentFolder>";}
-            appStateStr += "<folderHistory>" + historyStr + "</folderHistory>";
+            appStateStr += "<folderHistory>" + System.Security.SecurityElement.Escape(historyStr) + "</folderHistory>";
             appStateStr += "<screenX>" + Program.screenX + "</screenX>";
             appStateStr += "<screenY>" + Program.screenY + "</screenY>";
             appStateStr += "<cursorPosX>" + Program.cursorPosX + "</cursorPosX>";
