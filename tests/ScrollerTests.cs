@@ -495,5 +495,24 @@ namespace Suite.Tests
 			Scroll.Tap(pane, 0);
 			Assert.Contains("<id>7</id><name>one</name><body></body><parentId></parentId><idRef>3</idRef>", Scroll.State(dir));
 		}
+
+		[Fact]
+		public void TheJsonStateIsTheItemAndTheAppStateAsTwoJsonObjects()
+		{
+			string dir = Scroll.Base("<outputAsXML>false</outputAsXML>");
+			ScrollingPane pane = Scroll.Start(dir, "t");
+			Scroll.Tap(pane, 1);
+			string state = Scroll.State(dir, "GSlideState.js").Trim();
+			int split = state.IndexOf("}}{") + 2;
+			Assert.Equal(Path.Combine(dir, "tree", "b"), Json(state.Substring(0, split)).SelectSingleNode("/root/item/path").InnerText);
+			Assert.Equal(Path.Combine(dir, "tree"), Json(state.Substring(split)).SelectSingleNode("/root/appstate/currentFolder").InnerText);
+		}
+
+		static System.Xml.XmlDocument Json(string json)
+		{
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.Load(System.Runtime.Serialization.Json.JsonReaderWriterFactory.CreateJsonReader(System.Text.Encoding.UTF8.GetBytes(json), System.Xml.XmlDictionaryReaderQuotas.Max));
+			return doc;
+		}
 	}
 }

@@ -1212,28 +1212,33 @@ namespace Scroller
 		public string ToJSONString()
 		{
 			string ret = "";
-			ret += "{item:{";
-			ret += "\"id\":\"" + id + "\",";
-			ret += "\"body\":\"" + body + "\",";
-			ret += "\"parentId\":\"" + parentId + "\",";
-			ret += "\"parentAdress\":\"" + parentAddress + "\",";
-			ret += "\"idRef\":\"" + idRef + "\",";
-			ret += "\"childList\":\"" + childIdList + "\",";
-			ret += "\"path\":\"" + path + "\",";
+			ret += "{\"item\":{";
+			ret += "\"id\":\"" + JSONEscape(id) + "\",";
+			ret += "\"body\":\"" + JSONEscape(body) + "\",";
+			ret += "\"parentId\":\"" + JSONEscape(parentId) + "\",";
+			ret += "\"parentAdress\":\"" + JSONEscape(parentAddress) + "\",";
+			ret += "\"idRef\":\"" + JSONEscape(idRef) + "\",";
+			ret += "\"childList\":\"" + JSONEscape(childIdList) + "\",";
+			ret += "\"path\":\"" + JSONEscape(path) + "\",";
 			ret += "\"container\":\"" + container + "\",";
-			ret += "\"dateCreated\":\"" + dateCreated + "\",";
-			ret += "\"dateLastUpdated\":\"" + dateLastUpdated + "\",";
-			ret += "\"createdBy\":\"" + createdBy + "\",";
-			ret += "\"objectTypeName\":\"" + objectTypeName + "\",";
-			ret += "\"validUntilDate\":\"" + validUntilDate + "\",";
-			ret += "\"validUntilTime\":\"" + validUntilTime + "\",";
-			ret += "\"validFromDate\":\"" + validFromDate + "\",";
-			ret += "\"validFromTime\":\"" + validFromTime + "\",";
+			ret += "\"dateCreated\":\"" + JSONEscape(dateCreated) + "\",";
+			ret += "\"dateLastUpdated\":\"" + JSONEscape(dateLastUpdated) + "\",";
+			ret += "\"createdBy\":\"" + JSONEscape(createdBy) + "\",";
+			ret += "\"objectTypeName\":\"" + JSONEscape(objectTypeName) + "\",";
+			ret += "\"validUntilDate\":\"" + JSONEscape(validUntilDate) + "\",";
+			ret += "\"validUntilTime\":\"" + JSONEscape(validUntilTime) + "\",";
+			ret += "\"validFromDate\":\"" + JSONEscape(validFromDate) + "\",";
+			ret += "\"validFromTime\":\"" + JSONEscape(validFromTime) + "\",";
 			ret += "\"posX\":\"" + XPos + "\",";
-			ret += "\"posY\":\"" + YPos + "\",";
+			ret += "\"posY\":\"" + YPos + "\"";
 			ret += "}}";
 			
 			return ret;
+		}
+
+		private static string JSONEscape(string value)
+		{
+			return (value ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n");
 		}
 	}
 	// KItem Ends

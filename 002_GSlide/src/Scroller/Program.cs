@@ -1103,22 +1103,26 @@ namespace Scroller
                 activeDir = (string)dirList.GetValue(dirList.Length - 2);
             }catch{activeDir = "";}
 		    
-		    appStateStr += "{appstate:{";
+		    appStateStr += "{\"appstate\":{";
 		    appStateStr += "\"startedAt\":\"0\",";
-		    appStateStr += "\"context\":\"" + context + "\",";
-		    appStateStr += "\"basePath\":\"" + basePath + "\",";
+		    appStateStr += "\"context\":\"" + JSONEscape(context) + "\",";
+		    appStateStr += "\"basePath\":\"" + JSONEscape(basePath) + "\",";
             try
-            {    appStateStr += "\"virtualRootPath\":\"" + directoryCache[0] + "\",";}
-            catch{appStateStr += "\"virtualRootPath\":\"\\\",";}
-            appStateStr += "\"objectTypeFilter\":\"" + filter + "\",";
-            try{appStateStr += "\"currentFolder\":\"" + activeDir + "\",";}
-            catch{appStateStr += "\"currentFolder\":\"\\\",";}
-            appStateStr += "\"folderHistory\":\"" + historyStr + "\",";
+            {    appStateStr += "\"virtualRootPath\":\"" + JSONEscape((string)directoryCache[0]) + "\",";}
+            catch{appStateStr += "\"virtualRootPath\":\"\\\\\",";}
+            appStateStr += "\"objectTypeFilter\":\"" + JSONEscape(filter) + "\",";
+            try{appStateStr += "\"currentFolder\":\"" + JSONEscape(activeDir) + "\",";}
+            catch{appStateStr += "\"currentFolder\":\"\\\\\",";}
+            appStateStr += "\"folderHistory\":\"" + JSONEscape(historyStr) + "\",";
             appStateStr += "\"screenX\":\"" + Program.screenX + "\",";
-            appStateStr += "\"screenY\":\"" + Program.screenY + "\",";
+            appStateStr += "\"screenY\":\"" + Program.screenY + "\"";
 		    appStateStr += "}}";
-		    appStateStr = appStateStr.Replace(@"\", @"\\");
 		    return appStateStr;
+		}
+		
+		private static string JSONEscape(string value)
+		{
+		    return (value ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n");
 		}
 		
 		public static void showActionsMenu()
