@@ -494,7 +494,7 @@ namespace Scroller
 		public static bool onListItemSelect(KItem item)
 		{
 		    string itemStr, appStateStr, defFilename;
-		    if(ContextHandler.outputAsXML == "true")
+		    if(ContextHandler.outputAsXML.ToLower() == "true")
 		    {
     		    itemStr = item.ToXMLString();
     		    appStateStr = ToXMLString();
@@ -549,7 +549,10 @@ namespace Scroller
 		public static void runActionProcess(string app, string args)
 		{
 		    if(app == "")
+		    {
     		    MessageBox.Show("No ScriptEngine (to execute the action) is defined in the current context.");
+    		    return;
+    		}
 		    
 		    if(app.IndexOf("\\") < 0 && app.IndexOf("/") < 0)
 		        app = basePath + "\\actions\\ScriptEngines\\" + app;
@@ -902,7 +905,7 @@ namespace Scroller
 						{
 						    string currentValue;
 						    if(xn.ChildNodes.Count > 0)
-						        currentValue = xn.ChildNodes[1].Value != "" ? xn.ChildNodes[1].Value : "null";
+						        currentValue = xn.ChildNodes[0].Value != "" ? xn.ChildNodes[0].Value : "null";
 						    else
 						        currentValue = xn.Value != "" ? xn.Value : "null";
 						    
