@@ -108,6 +108,9 @@ namespace Suite.Tests
 			Assert.Contains("<currentFolder>" + Slide.Tree + "</currentFolder>", Slide.State());
 			Assert.True(Slide.Ran("start"));
 
+			Directory.CreateDirectory(Path.Combine(Slide.Dir, "context", "bad"));
+			File.WriteAllText(Path.Combine(Slide.Dir, "context", "bad", "context.xml"), "<context><showTopBar>true</context>");
+			Assert.False(Program.loadContext("bad")); // a malformed context.xml is refused, as a missing one is
 			Assert.False(Program.loadContext("missing")); // a context with no context.xml is refused and the folder still lists
 			Assert.Equal(names, Slide.Names(new GPane(Slide.Tree)));
 		}

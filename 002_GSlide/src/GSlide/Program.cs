@@ -479,6 +479,7 @@ namespace GSlide
 								
 								try {
 									ContextHandler.topBarImage = new Bitmap(path);
+									currentGPane.topBar.topBarBufferBitmap = null;
 									try {
 										ContextHandler.topBarHeight = ContextHandler.topBarImage.Height;
 									} catch {
@@ -916,6 +917,7 @@ namespace GSlide
 			catch { return false;}
 			
 			string currentNodeName = "";
+			try {
 			while (reader.Read())
 			{
 				switch (reader.NodeType)
@@ -935,9 +937,13 @@ namespace GSlide
 						break;
 				}//end switch
 			}//end while
+			} catch (XmlException) {
+				return false;
+			} finally {
+				reader.Close();
+			}
 
 			ContextHandler.Init();
-			reader.Close();
 			
 			try {
 				currentGPane.clearGFaces();
