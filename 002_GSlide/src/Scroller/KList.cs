@@ -16,6 +16,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Resources;
 using System.Threading;
+using GSlide;
 
 namespace Scroller
 {
@@ -1213,32 +1214,27 @@ namespace Scroller
 		{
 			string ret = "";
 			ret += "{\"item\":{";
-			ret += "\"id\":\"" + JSONEscape(id) + "\",";
-			ret += "\"body\":\"" + JSONEscape(body) + "\",";
-			ret += "\"parentId\":\"" + JSONEscape(parentId) + "\",";
-			ret += "\"parentAdress\":\"" + JSONEscape(parentAddress) + "\",";
-			ret += "\"idRef\":\"" + JSONEscape(idRef) + "\",";
-			ret += "\"childList\":\"" + JSONEscape(childIdList) + "\",";
-			ret += "\"path\":\"" + JSONEscape(path) + "\",";
+			ret += "\"id\":\"" + GItem.EscapeJSON(id) + "\",";
+			ret += "\"body\":\"" + GItem.EscapeJSON(body) + "\",";
+			ret += "\"parentId\":\"" + GItem.EscapeJSON(parentId) + "\",";
+			ret += "\"parentAdress\":\"" + GItem.EscapeJSON(parentAddress) + "\",";
+			ret += "\"idRef\":\"" + GItem.EscapeJSON(idRef) + "\",";
+			ret += "\"childList\":\"" + GItem.EscapeJSON(childIdList) + "\",";
+			ret += "\"path\":\"" + GItem.EscapeJSON(path) + "\",";
 			ret += "\"container\":\"" + container + "\",";
-			ret += "\"dateCreated\":\"" + JSONEscape(dateCreated) + "\",";
-			ret += "\"dateLastUpdated\":\"" + JSONEscape(dateLastUpdated) + "\",";
-			ret += "\"createdBy\":\"" + JSONEscape(createdBy) + "\",";
-			ret += "\"objectTypeName\":\"" + JSONEscape(objectTypeName) + "\",";
-			ret += "\"validUntilDate\":\"" + JSONEscape(validUntilDate) + "\",";
-			ret += "\"validUntilTime\":\"" + JSONEscape(validUntilTime) + "\",";
-			ret += "\"validFromDate\":\"" + JSONEscape(validFromDate) + "\",";
-			ret += "\"validFromTime\":\"" + JSONEscape(validFromTime) + "\",";
+			ret += "\"dateCreated\":\"" + GItem.EscapeJSON(dateCreated) + "\",";
+			ret += "\"dateLastUpdated\":\"" + GItem.EscapeJSON(dateLastUpdated) + "\",";
+			ret += "\"createdBy\":\"" + GItem.EscapeJSON(createdBy) + "\",";
+			ret += "\"objectTypeName\":\"" + GItem.EscapeJSON(objectTypeName) + "\",";
+			ret += "\"validUntilDate\":\"" + GItem.EscapeJSON(validUntilDate) + "\",";
+			ret += "\"validUntilTime\":\"" + GItem.EscapeJSON(validUntilTime) + "\",";
+			ret += "\"validFromDate\":\"" + GItem.EscapeJSON(validFromDate) + "\",";
+			ret += "\"validFromTime\":\"" + GItem.EscapeJSON(validFromTime) + "\",";
 			ret += "\"posX\":\"" + XPos + "\",";
 			ret += "\"posY\":\"" + YPos + "\"";
 			ret += "}}";
 			
 			return ret;
-		}
-
-		private static string JSONEscape(string value)
-		{
-			return (value ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n");
 		}
 	}
 	// KItem Ends

@@ -610,20 +610,20 @@ namespace Scroller
 			string currentNodeName = "";
 			try
 			{
-				while (textReader.Read())
-			    {
-					switch (textReader.NodeType)
-					{
-						case XmlNodeType.Element: // The node is an element.
-							currentNodeName = textReader.Name;
-							try {
-                                if(textReader.Depth > 0) textReader.Read();
-                                string node = textReader.Value != "" ? textReader.Value : "";
-							    contextList.Add(currentNodeName, node);
-							} catch {}
-							break;
-					}
-			    }
+			while (textReader.Read())
+		    {
+				switch (textReader.NodeType)
+				{
+					case XmlNodeType.Element: // The node is an element.
+						currentNodeName = textReader.Name;
+						try {
+                            if(textReader.Depth > 0) textReader.Read();
+                            string node = textReader.Value != "" ? textReader.Value : "";
+						    contextList.Add(currentNodeName, node);
+						} catch {}
+						break;
+				}
+		    }
 			}
 			catch (XmlException)
 			{
@@ -666,63 +666,63 @@ namespace Scroller
 			ActionCallback currentAction = new ActionCallback("");
 			try
 			{
-				while (textReader.Read())
-			    {
-					switch (textReader.NodeType)
-					{
-						case XmlNodeType.Element: // The node is an element.
-							currentNodeName = textReader.Name;
-							switch(currentNodeName.ToLower())
-							{
-							    case "methodcall":
-							        break;
-							    case "methodname":
-							        if(textReader.Depth > 0) textReader.Read();
-							        currentValue = textReader.Value != "" ? textReader.Value : "null";
-							        string callbackKey = currentValue + callbackList.Count;
-							        callbackList.Add(callbackKey, new ActionCallback(currentValue));
-							        currentAction = (ActionCallback)callbackList[callbackKey];
-							        break;
-							    case "params":
-							        break;
-							    case "param":
-							        currentAction.addParameter(new Parameter("",""));
-							        break;
-							    case "value":
-							        break;
-							    case "string":
-							        if(textReader.Depth > 0)
-							        {
-							            try{
-        						            textReader.Read();
-        						            currentValue = textReader.Value != "" ? textReader.Value : "null";
-							                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
-							            }catch
-							            {
-							                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = "Parse error";
-							            }
-							        }
-							        break;
-							    case "int":
-							        if(textReader.Depth > 0)
-							        {
-							            textReader.Read();
-							            currentValue = textReader.Value != "" ? textReader.Value : "null";
-							            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
-							        }
-							        break;
-							    case "long":
-							        if(textReader.Depth > 0)
-							        {
-							            textReader.Read();
-							            currentValue = textReader.Value != "" ? textReader.Value : "null";
-							            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
-							        }
-							        break;
-							}
-							break;
-					}
-			    }
+			while (textReader.Read())
+		    {
+				switch (textReader.NodeType)
+				{
+					case XmlNodeType.Element: // The node is an element.
+						currentNodeName = textReader.Name;
+						switch(currentNodeName.ToLower())
+						{
+						    case "methodcall":
+						        break;
+						    case "methodname":
+						        if(textReader.Depth > 0) textReader.Read();
+						        currentValue = textReader.Value != "" ? textReader.Value : "null";
+						        string callbackKey = currentValue + callbackList.Count;
+						        callbackList.Add(callbackKey, new ActionCallback(currentValue));
+						        currentAction = (ActionCallback)callbackList[callbackKey];
+						        break;
+						    case "params":
+						        break;
+						    case "param":
+						        currentAction.addParameter(new Parameter("",""));
+						        break;
+						    case "value":
+						        break;
+						    case "string":
+						        if(textReader.Depth > 0)
+						        {
+						            try{
+    						            textReader.Read();
+    						            currentValue = textReader.Value != "" ? textReader.Value : "null";
+						                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
+						            }catch
+						            {
+						                currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = "Parse error";
+						            }
+						        }
+						        break;
+						    case "int":
+						        if(textReader.Depth > 0)
+						        {
+						            textReader.Read();
+						            currentValue = textReader.Value != "" ? textReader.Value : "null";
+						            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
+						        }
+						        break;
+						    case "long":
+						        if(textReader.Depth > 0)
+						        {
+						            textReader.Read();
+						            currentValue = textReader.Value != "" ? textReader.Value : "null";
+						            currentAction.getParameter(currentAction.parameters.Count - 1).paramValue = currentValue;
+						        }
+						        break;
+						}
+						break;
+				}
+		    }
 			}
 			catch
 			{
@@ -1108,24 +1108,19 @@ namespace Scroller
 		    
 		    appStateStr += "{\"appstate\":{";
 		    appStateStr += "\"startedAt\":\"0\",";
-		    appStateStr += "\"context\":\"" + JSONEscape(context) + "\",";
-		    appStateStr += "\"basePath\":\"" + JSONEscape(basePath) + "\",";
+		    appStateStr += "\"context\":\"" + GItem.EscapeJSON(context) + "\",";
+		    appStateStr += "\"basePath\":\"" + GItem.EscapeJSON(basePath) + "\",";
             try
-            {    appStateStr += "\"virtualRootPath\":\"" + JSONEscape((string)directoryCache[0]) + "\",";}
+            {    appStateStr += "\"virtualRootPath\":\"" + GItem.EscapeJSON((string)directoryCache[0]) + "\",";}
             catch{appStateStr += "\"virtualRootPath\":\"\\\\\",";}
-            appStateStr += "\"objectTypeFilter\":\"" + JSONEscape(filter) + "\",";
-            try{appStateStr += "\"currentFolder\":\"" + JSONEscape(activeDir) + "\",";}
+            appStateStr += "\"objectTypeFilter\":\"" + GItem.EscapeJSON(filter) + "\",";
+            try{appStateStr += "\"currentFolder\":\"" + GItem.EscapeJSON(activeDir) + "\",";}
             catch{appStateStr += "\"currentFolder\":\"\\\\\",";}
-            appStateStr += "\"folderHistory\":\"" + JSONEscape(historyStr) + "\",";
+            appStateStr += "\"folderHistory\":\"" + GItem.EscapeJSON(historyStr) + "\",";
             appStateStr += "\"screenX\":\"" + Program.screenX + "\",";
             appStateStr += "\"screenY\":\"" + Program.screenY + "\"";
 		    appStateStr += "}}";
 		    return appStateStr;
-		}
-		
-		private static string JSONEscape(string value)
-		{
-		    return (value ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n");
 		}
 		
 		public static void showActionsMenu()
