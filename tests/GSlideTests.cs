@@ -517,15 +517,6 @@ namespace Suite.Tests
 
 	public class GSlideWriterTests
 	{
-		/// <summary>Parses json (Mono's reader lets trailing commas pass, so they are checked apart).</summary>
-		static System.Xml.Linq.XElement Json(string json)
-		{
-			Assert.DoesNotContain(",}", json);
-			Assert.DoesNotContain(",]", json);
-			return System.Xml.Linq.XElement.Load(System.Runtime.Serialization.Json.JsonReaderWriterFactory.CreateJsonReader(
-				System.Text.Encoding.UTF8.GetBytes(json), System.Xml.XmlDictionaryReaderQuotas.Max));
-		}
-
 		[Fact]
 		public void AnActionWhoseEngineCannotStartRunsOnErrorOnceThoughItFailsToo()
 		{
@@ -550,12 +541,12 @@ namespace Suite.Tests
 			GItem item = (GItem)p.CurrentGList.gItems[2];
 			item.body = "say \"hi\"\nagain";
 			item.path = @"C:\f10.txt";
-			System.Xml.Linq.XElement list = Json(Program.ListToJSONString());
+			System.Xml.Linq.XElement list = Run.Json(Program.ListToJSONString());
 			Assert.Equal(32, list.Element("items").Elements().Count());
 			Assert.Equal(new[] { item.body, item.path }, new[] { list.Descendants("body").ElementAt(2).Value, list.Descendants("path").ElementAt(2).Value });
-			Assert.Equal(Slide.Tree + ";", Json(Program.ToJSONString()).Element("appstate").Element("folderHistory").Value);
+			Assert.Equal(Slide.Tree + ";", Run.Json(Program.ToJSONString()).Element("appstate").Element("folderHistory").Value);
 			Slide.Callback(p, Slide.Call("getitemindexlist", ""));
-			Assert.NotEmpty(Json(File.ReadAllText(Slide.Actions("gslide.state.itemindex.xml"))).Element("items").Elements());
+			Assert.NotEmpty(Run.Json(File.ReadAllText(Slide.Actions("gslide.state.itemindex.xml"))).Element("items").Elements());
 		}
 	}
 }

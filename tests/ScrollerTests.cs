@@ -504,15 +504,8 @@ namespace Suite.Tests
 			Scroll.Tap(pane, 1);
 			string state = Scroll.State(dir, "GSlideState.js").Trim();
 			int split = state.IndexOf("}}{") + 2;
-			Assert.Equal(Path.Combine(dir, "tree", "b"), Json(state.Substring(0, split)).SelectSingleNode("/root/item/path").InnerText);
-			Assert.Equal(Path.Combine(dir, "tree"), Json(state.Substring(split)).SelectSingleNode("/root/appstate/currentFolder").InnerText);
-		}
-
-		static System.Xml.XmlDocument Json(string json)
-		{
-			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
-			doc.Load(System.Runtime.Serialization.Json.JsonReaderWriterFactory.CreateJsonReader(System.Text.Encoding.UTF8.GetBytes(json), System.Xml.XmlDictionaryReaderQuotas.Max));
-			return doc;
+			Assert.Equal(Path.Combine(dir, "tree", "b"), Run.Json(state.Substring(0, split)).Element("item").Element("path").Value);
+			Assert.Equal(Path.Combine(dir, "tree"), Run.Json(state.Substring(split)).Element("appstate").Element("currentFolder").Value);
 		}
 	}
 }
