@@ -393,9 +393,11 @@ namespace Suite.Tests
 		public void LoadFromJsonFillsTheListAndSetSelectedItemSelects()
 		{
 			GPane p = Slide.Start("");
-			Slide.Callback(p, Slide.Call("loadfromjson", "{items:[{\"name\":\"one\",\"path\":\"/p/1\"},{\"name\":\"two\",\"path\":\"/p/2\"},{\"name\":\"three\",\"path\":\"/p/3\",\"container\":\"true\"}]}"));
-			Assert.Equal(new[] { "one", "two", "three" }, Slide.Names(p));
-			Assert.Equal(new[] { false, false, true }, p.CurrentGList.gItems.Cast<GItem>().Select(i => i.container));
+			Slide.Callback(p, Slide.Call("loadfromjson", "{items:[{\"name\":\"one\",\"path\":\"/p/1\"},{\"name\":\"two\",\"path\":\"/p/2\"},{\"name\":\"three\",\"path\":\"/p/3\",\"container\":\"true\"},"
+				+ "{\"id\":\"4\",\"name\":\"Say \\\"hi\\\"\",\"objecttypename\":\"contact\",\"body\":\"C:\\\\notes\",\"properties\":[{\"companyname\":\"c\",},],},]}"));
+			Assert.Equal(new[] { "one", "two", "three", "Say \"hi\"" }, Slide.Names(p));
+			Assert.Equal(@"C:\notes", ((GItem)p.CurrentGList.gItems[3]).body);
+			Assert.Equal(new[] { false, false, true, false }, p.CurrentGList.gItems.Cast<GItem>().Select(i => i.container));
 			Slide.Callback(p, Slide.Call("setselecteditem", "2"));
 			Assert.Equal(2, p.CurrentGList.selection);
 			Assert.Contains("<path>/p/3</path>", Slide.State());

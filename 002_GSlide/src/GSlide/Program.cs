@@ -1233,6 +1233,8 @@ namespace GSlide
 			
 			containerString = containerString.Replace("}".ToCharArray()[0],"^".ToCharArray()[0]);
 			containerString = containerString.Replace("{".ToCharArray()[0],"^".ToCharArray()[0]);
+			// escaped backslashes and quotes are set aside before the split on quotes and read back in each value
+			containerString = containerString.Replace("\\\\","\u0001").Replace("\\\"","\u0002");
 			
             String rowDelimiter = @"^";
             String fieldDelimiter = "\"";
@@ -1260,10 +1262,10 @@ namespace GSlide
                     
                     currentPosition = 1;
                     lastPosition = 1;
-                    while (lastPosition + 4 <= containerNameArray.Length)
+                    while (currentPosition + 2 < containerNameArray.Length)
                     {
                     	lastPosition = currentPosition + 2;
-                    	dictionary.Add(containerNameArray.GetValue(currentPosition).ToString().ToLower(), containerNameArray.GetValue(lastPosition).ToString());
+                    	dictionary.Add(containerNameArray.GetValue(currentPosition).ToString().ToLower(), containerNameArray.GetValue(lastPosition).ToString().Replace("\\r","\r").Replace("\\n","\n").Replace("\u0002","\"").Replace("\u0001","\\"));
                     	currentPosition = lastPosition + 2;
                     }
                     
