@@ -125,8 +125,10 @@ namespace Suite.Tests
 			Slide.Tap(p, 0);
 			Slide.DoubleClick(p);
 			Assert.Equal(new[] { "deep", "in-a.txt" }, Slide.Names(p));
+			Bitmap rendered = p.CurrentGList.theBitmap;
 			Slide.Key(p, Keys.Back);
 			Assert.Equal(32, Slide.Names(p).Length);
+			Assert.Throws<ArgumentException>(() => rendered.Width); // the list drawn before is disposed
 			Assert.Equal(Slide.Tree, p.currentDirectoryPath);
 			Slide.Key(p, Keys.Home);
 			Assert.Equal("\\", p.currentDirectoryPath);

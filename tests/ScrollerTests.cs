@@ -121,8 +121,10 @@ namespace Suite.Tests
 			Scroll.Tap(pane, 0);
 			Scroll.Call(pane, "ScrollingPane_DoubleClick", EventArgs.Empty);
 			Assert.Equal(new[] { "deep", "in-a.txt" }, Scroll.Names(pane));
+			System.Drawing.Image rendered = pane.CurrentKList.theBitmap;
 			Scroll.Key(pane, Keys.Back);
 			Assert.Equal(Path.Combine(dir, "tree"), pane.currentDirectoryPath);
+			Assert.Throws<ArgumentException>(() => rendered.Width); // the list drawn before is disposed
 			Assert.Equal(32, Scroll.Names(pane).Length);
 			File.WriteAllText(Path.Combine(dir, "tree", "new.txt"), "");
 			Scroll.Key(pane, Keys.End);

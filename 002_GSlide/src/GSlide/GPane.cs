@@ -707,6 +707,7 @@ namespace GSlide
 			else
             {
                 CurrentGList.EmptyList();
+                CurrentGList.theBitmap.Dispose();
                 CurrentGList = null;
                 CurrentGList = new GList(0, 0, Program.screenX, Program.screenY, path);                                            //This just constructors an empty GList, I'm not sure if I should tokenize events here or not.
                 this.CurrentGList.parentContainer = this;

@@ -1173,6 +1173,7 @@ namespace GSlide
 		public static bool loadFromXML(string xmlString)
 		{
 			currentGPane.CurrentGList.EmptyList();
+			currentGPane.CurrentGList.theBitmap.Dispose();
 			currentGPane.CurrentGList = null;
 			currentGPane.CurrentGList = new GList(0,0,screenX,screenY,"");
 			currentGPane.CurrentGList.parentContainer = currentGPane;
@@ -1219,6 +1220,7 @@ namespace GSlide
 				runActionProcess(ContextHandler.scriptEngine,ContextHandler.onDirectoryLoad);
 			}
 			currentGPane.CurrentGList.EmptyList();
+			currentGPane.CurrentGList.theBitmap.Dispose();
 			currentGPane.CurrentGList = null;
 			currentGPane.CurrentGList = new GList(0,0,screenX,screenY,"");
 			currentGPane.CurrentGList.parentContainer = currentGPane;

@@ -49,7 +49,7 @@ namespace Scroller
 		/// Offscreen image with every row stacked vertically; PreRender replaces it and Render
 		/// copies a height-tall window from it starting at slidingY.
 		/// </summary>
-		private Bitmap theBitmap;
+		public Bitmap theBitmap;
 		private Bitmap iconBitmap;
 		/// <summary>
 		/// Single-row image redrawn by RenderSelection and drawn over the selected row.

@@ -651,6 +651,7 @@ namespace Scroller
 			{
 				//reinitialize the scrolling pane based on a new kList.
 				CurrentKList.EmptyList();
+				CurrentKList.theBitmap.Dispose();
 				CurrentKList = null;
 
 				CurrentKList = new KList(0,0,Program.screenX,Program.screenY,path);
