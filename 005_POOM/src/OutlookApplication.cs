@@ -63,30 +63,30 @@ namespace POOM
 		{
 			get
 			{
-				StringBuilder buf1 = new StringBuilder(20);
-				int hr1 = GetVersion(_itfPointer, buf1, 20);
-				ErrorHlp.TestHR(hr1);
-				return buf1.ToString();
+				StringBuilder buf = new StringBuilder(20);
+				int hr = GetVersion(_itfPointer, buf, 20);
+				ErrorHlp.TestHR(hr);
+				return buf.ToString();
 			}
 		}
 
 		public void Logon()
 		{
-			int hr1 = (NativeLogon(_itfPointer));
-			ErrorHlp.TestHR(hr1);
+			int hr = (NativeLogon(_itfPointer));
+			ErrorHlp.TestHR(hr);
 		}
 
 		public void Logoff()
 		{
-			int hr1 = NativeLogoff(_itfPointer);
-			ErrorHlp.TestHR(hr1);
+			int hr = NativeLogoff(_itfPointer);
+			ErrorHlp.TestHR(hr);
 		}
 
 		public Folder GetFolder(FolderType folderType)
 		{
 			IntPtr folderPtr = IntPtr.Zero;
-			int hr1 = NativeGetFolder(_itfPointer,(int)folderType,ref folderPtr);
-			ErrorHlp.TestHR(hr1);
+			int hr = NativeGetFolder(_itfPointer,(int)folderType,ref folderPtr);
+			ErrorHlp.TestHR(hr);
 			return new Folder(folderPtr,folderType);
 		}
 
