@@ -175,14 +175,14 @@ namespace Notepad
         /// </summary>
         void setFont(String FontName)
         {
-            Boolean boolExclusive = (FontName == "Courier New");
+            Boolean fixedWidth = (FontName == "Courier New");
             textBox1.Font = new Font(
-                (boolExclusive) ? "Courier New" : "Tahoma",
+                (fixedWidth) ? "Courier New" : "Tahoma",
                 textBox1.Font.Size, 
-                (boolExclusive) ? FontStyle.Bold : FontStyle.Regular
+                (fixedWidth) ? FontStyle.Bold : FontStyle.Regular
             );
-            menuItemFontNormal.Checked = (!boolExclusive);
-            menuItemFontFixed.Checked = boolExclusive;
+            menuItemFontNormal.Checked = (!fixedWidth);
+            menuItemFontFixed.Checked = fixedWidth;
         }
 
         void setWrap(Boolean state)
