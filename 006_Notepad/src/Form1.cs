@@ -162,10 +162,10 @@ namespace Notepad
         private void repositionOnResize()
         {
             positionControls();            
-            int i1 = (panel1.Visible) ? panel1.Height : 0;
-            int t1 = (inputPanel1.Enabled) ? inputPanel1.VisibleDesktop.Height : this.ClientSize.Height;
-            int i2 = t1 - i1;
-            textBox1.Height = (i2 > 0) ? i2 : 0;
+            int panelHeight = (panel1.Visible) ? panel1.Height : 0;
+            int visibleHeight = (inputPanel1.Enabled) ? inputPanel1.VisibleDesktop.Height : this.ClientSize.Height;
+            int textHeight = visibleHeight - panelHeight;
+            textBox1.Height = (textHeight > 0) ? textHeight : 0;
         }
 
         /// <summary>
