@@ -11,8 +11,8 @@ namespace POOM
 		private const double OADateMaxAsDouble = 2958466.0;
 		private const double OADateMinAsDouble = -657435.0;
 		private const long MillisPerDay = 86400000L;
-		private const long MillisBetweenOADateAndUGT = 59926435200000L;
-		private const long UGTMaxMillis = 315537897600000L;
+		private const long MillisBetweenOADateAndYearOne = 59926435200000L;
+		private const long MaxMillisSinceYearOne = 315537897600000L;
 		private const long TicksPerMillisecond = 10000L;
 
 		protected IntPtr _itfPointer;
@@ -47,9 +47,9 @@ namespace POOM
 				millis -= (millis % MillisPerDay) * 2;
 			}
 
-			millis += MillisBetweenOADateAndUGT;
+			millis += MillisBetweenOADateAndYearOne;
  
-			if (millis < 0 || millis >= UGTMaxMillis)
+			if (millis < 0 || millis >= MaxMillisSinceYearOne)
 				throw new ArgumentException("Wrong date scale");
 			return millis * TicksPerMillisecond; 
 		}
