@@ -133,7 +133,7 @@ namespace Scroller
 		/// Screen height minus two rows; when all rows fit inside it, MouseMove does not scroll and
 		/// MouseUp snaps slidingY back to 0.
 		/// </summary>
-		public int ValidXArea = 0;
+		public int ValidYArea = 0;
 		public bool sweepingX = false; // test if sweepX has been initiated
 		public DateTime clickTime; // fetches the time when you clicked the mousebutton
 		/// <summary>
@@ -170,7 +170,7 @@ namespace Scroller
 			this.height = height;
 			this.x = x;
 			this.y = y;
-			ValidXArea = screenY - itemHeight * 2;
+			ValidYArea = screenY - itemHeight * 2;
 
 			// rightRegionWidth is a percentage of the width: width 240 and rightRegionWidth 20
 			// give 240 * 20 / 100 = 48, leaving a dragArea of 192.
@@ -631,7 +631,7 @@ namespace Scroller
 			else { veloc = (veloc < listMinReleaseSpeed)?0:veloc; }
 			
 			// When everything fits on screen, the list snaps back to the top.
-			if (ValidXArea > totalItemHeight)
+			if (ValidYArea > totalItemHeight)
 			{
 				slidingY = 0;
 			}
@@ -732,7 +732,7 @@ namespace Scroller
 		public void MouseMove ( MouseEventArgs e )
 		{
 			// only enable scrolling if bitmap is bigger than visible list space.
-			if(ValidXArea > totalItemHeight || ContextHandler.disableScrolling == "true")
+			if(ValidYArea > totalItemHeight || ContextHandler.disableScrolling == "true")
 			{
 				// determine velocity
 				this.dragX = true;
