@@ -10,7 +10,7 @@ namespace Scroller
         public static string topBarImageName;
         public static Bitmap topBarBufferBitmap;
 
-        public static Hashtable thouchFaces;
+        public static Hashtable touchFaces;
         
         
 
