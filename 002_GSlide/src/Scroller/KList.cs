@@ -277,11 +277,11 @@ namespace Scroller
 				// Bitmap height is the rows' total but never less than the visible height, so
 				// Render's source window starts inside it; e.g. 5 rows of 32 with a height of 280
 				// gives 280.
-				int rwidth = totalItemHeight;
-				if (rwidth<height){ rwidth = height; }
+				int drawingHeight = totalItemHeight;
+				if (drawingHeight<height){ drawingHeight = height; }
 
 				theBitmap.Dispose();
-				theBitmap = new Bitmap(width, rwidth);
+				theBitmap = new Bitmap(width, drawingHeight);
 				Graphics gx2 = Graphics.FromImage(theBitmap);
 				
 				// background
@@ -295,7 +295,7 @@ namespace Scroller
 				{
 					setting_ItemShadowBrush = new SolidBrush(ContextHandler.panelBackgroundColorObject);
 				}
-				gx2.FillRectangle(setting_ItemShadowBrush, 0, slidingY, width, rwidth);
+				gx2.FillRectangle(setting_ItemShadowBrush, 0, slidingY, width, drawingHeight);
 				setting_ItemShadowBrush.Dispose();
 			
 
