@@ -877,8 +877,8 @@ namespace Scroller
 			sb.Clear(ContextHandler.panelBackgroundColorObject);
 
 			int tn=(int)kitems.Count;
-			KItem fe = new KItem("","");
-			// When selection is out of range and the back item is not hidden, fe stays a blank
+			KItem selectedItem = new KItem("","");
+			// When selection is out of range and the back item is not hidden, selectedItem stays a blank
 			// KItem and the text is empty. Otherwise a failed lookup falls back to item 1; e.g.
 			// with 5 items and selection 5, the range test passes, kitems[5] throws and item 1 is
 			// shown.
@@ -890,13 +890,13 @@ namespace Scroller
 			{
 				try
 				{
-					fe = (KItem)kitems[selection];
+					selectedItem = (KItem)kitems[selection];
 				}
 				catch
 				{
 					try
 					{
-						fe = (KItem)kitems[1];
+						selectedItem = (KItem)kitems[1];
 					}
 					catch
 					{
@@ -906,7 +906,7 @@ namespace Scroller
 					}
 				}
 
-				string itemName = fe.name;
+				string itemName = selectedItem.name;
 				if (itemName.Length > ContextHandler.maxItemNameLength && ContextHandler.maxItemNameLength > 0)
 				{
 					if (ContextHandler.maxItemNameLength == 0)
@@ -927,26 +927,26 @@ namespace Scroller
 				}
 			}
 
-			// Body truncation repeats PreRender's rule, applied to fe.
+			// Body truncation repeats PreRender's rule, applied to selectedItem.
 			if (ContextHandler.includeItemBody == "true")
 			{
-				if (fe.body.Length > ContextHandler.maxItemBodyLength && ContextHandler.maxItemBodyLength > 0)
+				if (selectedItem.body.Length > ContextHandler.maxItemBodyLength && ContextHandler.maxItemBodyLength > 0)
 				{
 					if (ContextHandler.maxItemBodyLength == 0)
 					{
-						if (fe.name.Length > itemBoxTextCapacity)
+						if (selectedItem.name.Length > itemBoxTextCapacity)
 						{
-							out_body = fe.body.Substring(0, itemBoxTextCapacity) + "...";
+							out_body = selectedItem.body.Substring(0, itemBoxTextCapacity) + "...";
 						}
 					}
 					else
 					{
-						out_body = fe.body.Substring(0, ContextHandler.maxItemBodyLength) + "...";
+						out_body = selectedItem.body.Substring(0, ContextHandler.maxItemBodyLength) + "...";
 					}
 				}
 				else
 				{
-					out_body = fe.body;
+					out_body = selectedItem.body;
 				}
 			}
 
