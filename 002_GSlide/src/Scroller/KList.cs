@@ -747,18 +747,18 @@ namespace Scroller
 					// Vertical travel is the difference between oldPosY and the absolute e.Y; e.g.
 					// a press at 100 and a move to 140 gives 40, which passes the 30-pixel
 					// threshold.
-					int pPCABS = (e.Y > 0)?e.Y:-e.Y;
-					int pPCDifDet = (oldPosY - pPCABS > 0)?oldPosY - pPCABS: -(oldPosY - pPCABS);
+					int drgY = (e.Y > 0)?e.Y:-e.Y;
+					int drgYAmount = (oldPosY - drgY > 0)?oldPosY - drgY: -(oldPosY - drgY);
 					// Once sweeping is true, later moves skip the threshold check and scroll
 					// directly.
 					if (!this.sweeping)
 					{
-						int pPCABSX = (e.X > 0)?e.X:-e.X;
-						int pPCDifDetX = (oldPosX - pPCABSX > 0)?oldPosX - pPCABSX: -(oldPosX - pPCABSX);
+						int tempX = (e.X > 0)?e.X:-e.X;
+						int xTempAbsAmount = (oldPosX - tempX > 0)?oldPosX - tempX: -(oldPosX - tempX);
 
-						if (pPCDifDet < 30)
+						if (drgYAmount < 30)
 						{
-							if (pPCDifDetX > 5)
+							if (xTempAbsAmount > 5)
 							{
 								this.dragX = true;
 							}
@@ -769,7 +769,7 @@ namespace Scroller
 						else
 						{
 							// Y 
-							if (pPCDifDetX > 5)
+							if (xTempAbsAmount > 5)
 							{
 								this.dragX = true;
 							}
