@@ -684,13 +684,13 @@ namespace Scroller
 			KeyEventArgs keyArgs = (KeyEventArgs)(object)e;
 			switch(keyArgs.KeyValue)
 			{
-				case 35:
+				case (int)Keys.End:
 					changeDirectory(currentDirectoryPath);
 					break;
-				case 36:
+				case (int)Keys.Home:
 					changeDirectory(@"\");
 					break;
-				case 8:
+				case (int)Keys.Back:
 					//go back one directory
 					Program.currentScrollingPane.SuspendLayout();
 					try
@@ -725,7 +725,7 @@ namespace Scroller
 					}
 					Program.currentScrollingPane.ResumeLayout();
 					break;
-				case 45:
+				case (int)Keys.Insert:
 					//save the selected item together with the application state
 					string kIXML = "";
 					try
@@ -741,11 +741,11 @@ namespace Scroller
 					Program.writeAppState("GSlideState_Save.xml",kIXML + kLXML);
 					Program.handleCallback("");
 					break;
-				case 27:
+				case (int)Keys.Escape:
 					//handle escape key functionality.
 					Program.currentScrollingPane.Hide();
 					break;
-				case 19:
+				case (int)Keys.Pause:
 					if(Program.paused == true)
 					{
 						Program.paused = false;
@@ -756,7 +756,7 @@ namespace Scroller
 						Program.paused = true;
 					}
 					break;
-				case 32:
+				case (int)Keys.Space:
 					//handle spacebar key state according.
 					if(Program.paused == true)
 					{
