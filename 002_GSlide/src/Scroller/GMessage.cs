@@ -45,7 +45,7 @@ namespace Scroller
             {
                 try
                 {
-                    xpos = (((Control)Program.currentScrollingPane).ClientSize.Width - ContextHandler.messageBackgroundImage.Width) / 2;
+                    xpos = (Program.currentScrollingPane.ClientSize.Width - ContextHandler.messageBackgroundImage.Width) / 2;
                 }
                 catch 
                 {

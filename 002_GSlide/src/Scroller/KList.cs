@@ -289,7 +289,7 @@ namespace Scroller
 				{
 					// Panel background image as a tiled brush; if the brush cannot be built, for
 					// example with no image loaded, the solid panel colour is used.
-					setting_ItemShadowBrush = (Brush)new TextureBrush(ContextHandler.panelBackgroundImage);
+					setting_ItemShadowBrush = new TextureBrush(ContextHandler.panelBackgroundImage);
 				}
 				catch
 				{
@@ -302,7 +302,7 @@ namespace Scroller
 				// prepare settings
 				try
 				{
-					setting_ItemBrush = (Brush)new TextureBrush(ContextHandler.itemBackgroundImage);
+					setting_ItemBrush = new TextureBrush(ContextHandler.itemBackgroundImage);
 				}
 				catch
 				{
@@ -425,7 +425,7 @@ namespace Scroller
 								}
 								catch
 								{
-									gx2.DrawImage((Image)ContextHandler.defaultImage, bitmapMarginLeft, bitmapMarginTop); 
+									gx2.DrawImage(ContextHandler.defaultImage, bitmapMarginLeft, bitmapMarginTop); 
 								}
 						
 							}
@@ -876,7 +876,7 @@ namespace Scroller
 			// remain.
 			sb.Clear(ContextHandler.panelBackgroundColorObject);
 
-			int tn=(int)kitems.Count;
+			int tn=kitems.Count;
 			KItem selectedItem = new KItem("","");
 			// When selection is out of range and the back item is not hidden, selectedItem stays a blank
 			// KItem and the text is empty. Otherwise a failed lookup falls back to item 1; e.g.

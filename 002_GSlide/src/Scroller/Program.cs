@@ -978,7 +978,7 @@ namespace Scroller
             		    try{curItem.mimeType = (string)currentItemProperies["mimetype"];}catch{curItem.mimeType = "text/plain";}
             		    try{curItem.extension = (string)currentItemProperies["extension"];}catch{curItem.extension = "txt";}
             		    try{curItem.container = Convert.ToBoolean(currentItemProperies["container"]);}catch{curItem.container = false;}
-            		    try{curItem.body = (string)currentItemProperies["body"].ToString();}catch{curItem.body = "";}
+            		    try{curItem.body = currentItemProperies["body"].ToString();}catch{curItem.body = "";}
             		    try{curItem.id = (string)currentItemProperies["id"];}catch{curItem.id = "";}
             		    try{curItem.idRef = (string)currentItemProperies["idref"];}catch{curItem.idRef = "";}
             		    try{curItem.parentId = (string)currentItemProperies["parentid"];}catch{curItem.parentId = "";}

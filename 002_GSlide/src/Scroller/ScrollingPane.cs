@@ -681,7 +681,7 @@ namespace Scroller
 		{	
 			string prevDirectory;
 
-			KeyEventArgs keyArgs = (KeyEventArgs)(object)e;
+			KeyEventArgs keyArgs = (KeyEventArgs)e;
 			switch(keyArgs.KeyValue)
 			{
 				case (int)Keys.End:

@@ -85,7 +85,7 @@ namespace Scroller
                 if (imageAspect > destAspect)//height is smaller
                 {
                     dstRect.Width = dest.Width;
-                    dstRect.Height = (int)((float)dest.Width / (float)imageAspect);
+                    dstRect.Height = (int)((float)dest.Width / imageAspect);
                     dstRect.X = 0;
                     dstRect.Y = (dest.Height - dstRect.Height) / 2;
                 }
