@@ -1153,8 +1153,7 @@ namespace Scroller
 		
 		public static Color GetTransparentColor(Bitmap image)
 		{
-		    Color retCol = image.GetPixel(0, 0);
-		    return retCol;
+		    return image.GetPixel(0, 0);
 		}
 		
 		
