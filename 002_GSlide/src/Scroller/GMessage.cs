@@ -15,11 +15,11 @@ namespace Scroller
 
         public static bool clientOnMessage(int clientX, int clientY)
         {
-            int buttonPanelYStart = ypos + ((ContextHandler.showTopBar == "true") ? ContextHandler.topBarImage.Height : 0);
+            int realTop = ypos + ((ContextHandler.showTopBar == "true") ? ContextHandler.topBarImage.Height : 0);
 
             if (clientX > xpos && clientX < xpos + ContextHandler.messageBackgroundImage.Width)
             {
-                if (clientY > buttonPanelYStart && clientY < buttonPanelYStart + ContextHandler.messageBackgroundImage.Height)
+                if (clientY > realTop && clientY < realTop + ContextHandler.messageBackgroundImage.Height)
                 {
                     return true;
                 }
