@@ -847,7 +847,7 @@ screenY = Program.screenY;
           	
           		string tempString = "";
 				string tempString2 = "";
-				GItem x =(new GItem("",""));
+				GItem selectedItem =(new GItem("",""));
 				Graphics g = Graphics.FromImage(selectionBitmap);
 				g.Clear(ContextHandler.panelBackgroundColorObject);
 				int gcount = this.gItems.Count;
@@ -861,13 +861,13 @@ screenY = Program.screenY;
 				{
 					try
 		  			{
-					x = (GItem)(this.gItems[selection]);
+					selectedItem = (GItem)(this.gItems[selection]);
 		  					}
 		  					catch
 		  						{
 		  							try
 		  							{
-		  					x = (GItem)(this.gItems[1]);
+		  					selectedItem = (GItem)(this.gItems[1]);
 		  							}
 		  							catch
 		  							{
@@ -881,27 +881,27 @@ screenY = Program.screenY;
 		  							
 		  						}
 		  					// item name ellipses
-				  		if(x.name.Length >
+				  		if(selectedItem.name.Length >
 				  		   ContextHandler.maxItemNameLength  && 
 				  		   	ContextHandler.maxItemNameLength > 0)
 				  		{
 				  			
 				  			if (ContextHandler.maxItemNameLength == 0)
 				  			{
-				  				if (x.name.Length > itemBoxTextCapacity)
+				  				if (selectedItem.name.Length > itemBoxTextCapacity)
 				  				{
-				  				tempString = x.name.Substring(0,itemBoxTextCapacity)+"...";
+				  				tempString = selectedItem.name.Substring(0,itemBoxTextCapacity)+"...";
 				  				}
 				  			}
 				  			else
 				  			{
-				  				tempString = x.name.Substring(0,ContextHandler.maxItemNameLength)+"...";
+				  				tempString = selectedItem.name.Substring(0,ContextHandler.maxItemNameLength)+"...";
 				  			}
 				  					
 				  		}
 				  		else
 				  		{
-				  			tempString = x.name;
+				  			tempString = selectedItem.name;
 				  		}
 				}
 				  		
@@ -911,27 +911,27 @@ screenY = Program.screenY;
 							if (ContextHandler.includeItemBody == 
 								"true")
 							{
-								if(x.body.Length >
+								if(selectedItem.body.Length >
 								   ContextHandler.maxItemBodyLength  && 
 						ContextHandler.maxItemBodyLength > 0)
 				  		{
 				  			
 				  			if (ContextHandler.maxItemBodyLength == 0)
 				  			{
-				  				if (x.name.Length > itemBoxTextCapacity)
+				  				if (selectedItem.name.Length > itemBoxTextCapacity)
 				  				{
-				  				tempString2 = x.body.Substring(0,itemBoxTextCapacity)+"...";
+				  				tempString2 = selectedItem.body.Substring(0,itemBoxTextCapacity)+"...";
 				  				}
 				  			}
 				  			else
 				  			{
-				  				tempString2 = x.body.Substring(0,ContextHandler.maxItemBodyLength)+"...";
+				  				tempString2 = selectedItem.body.Substring(0,ContextHandler.maxItemBodyLength)+"...";
 				  			}
 				  					
 				  		}
 				  		else
 				  		{
-				  			tempString2 = x.body;
+				  			tempString2 = selectedItem.body;
 				  		}			  		
 								
 							}
