@@ -63,12 +63,12 @@ namespace GSlide
 			}
 
 			if (message != "") {
-				SolidBrush backebBrush = new SolidBrush(ContextHandler.messageTextColorObject);
+				SolidBrush backgroundBrush = new SolidBrush(ContextHandler.messageTextColorObject);
 				Font backgroundFont = new Font(ContextHandler.messageFontFamily, ContextHandler.messageFontSize, ContextHandler.messageFontWeightObject);
 				
-				g.DrawString(message, backgroundFont, backebBrush, ContextHandler.messageTextMarginLeft, ContextHandler.messageTextMarginTop);
+				g.DrawString(message, backgroundFont, backgroundBrush, ContextHandler.messageTextMarginLeft, ContextHandler.messageTextMarginTop);
 				
-                backebBrush.Dispose();
+                backgroundBrush.Dispose();
                 backgroundFont.Dispose();
 			}
 
