@@ -23,23 +23,23 @@ namespace GSlide
 		}
 
 		public void Clear() {
-			GFace facePosition;
+			GFace face;
 			foreach (DictionaryEntry de in faceList) {
-					facePosition = (GFace)de.Value;
-					facePosition.Deattach();
+					face = (GFace)de.Value;
+					face.Deattach();
 			}
 			faceList.Clear();
 			System.GC.Collect();
 		}
 
 		public void Clear(string ids) {
-			GFace facePosition;
+			GFace face;
 			ArrayList a = Program.JSONtoHash(ids);
 			foreach (string s in a)
 		    {
 				if (faceList.Contains(s)) {
-					facePosition = (GFace)faceList[s];
-					facePosition.Deattach();
+					face = (GFace)faceList[s];
+					face.Deattach();
 					faceList.Remove(s);
 				}
 				
