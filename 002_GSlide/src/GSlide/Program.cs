@@ -1129,23 +1129,23 @@ namespace GSlide
 
 		public static int HexToInt(string hexstr)
 		{
-			int integerValue;
+			int i;
 			int returnIntegerValue = 0;
 			hexstr = hexstr.ToUpper();
 			char[] hexChars = hexstr.ToCharArray();
 			
-			integerValue = hexChars.Length-1;
-			while (integerValue >= 0)
+			i = hexChars.Length-1;
+			while (i >= 0)
 			{
-				if (hexChars[integerValue] >= '0' && hexChars[integerValue] <= '9') {
-					returnIntegerValue += (hexChars[integerValue]-48) * (int)Math.Pow(16, hexChars.Length-1-integerValue);
-				} else if ( hexChars[integerValue] >= 'A' && hexChars[integerValue] <= 'F') {
-					returnIntegerValue += (hexChars[integerValue]-55) * (int)Math.Pow(16, hexChars.Length-1-integerValue);
+				if (hexChars[i] >= '0' && hexChars[i] <= '9') {
+					returnIntegerValue += (hexChars[i]-48) * (int)Math.Pow(16, hexChars.Length-1-i);
+				} else if ( hexChars[i] >= 'A' && hexChars[i] <= 'F') {
+					returnIntegerValue += (hexChars[i]-55) * (int)Math.Pow(16, hexChars.Length-1-i);
 				} else {
 					returnIntegerValue = 0;
 					break;
 				}
-				--integerValue;
+				--i;
 			}
 
 			return returnIntegerValue;
