@@ -35,7 +35,7 @@ namespace GSlide
 		{
 			this.id = id;
 			this.owner = owner;
-			this.Attach((Form)owner);
+			this.Attach(owner);
 			this.clientArea = faceArea;
 
 			this.onClickAction = onClickAction;

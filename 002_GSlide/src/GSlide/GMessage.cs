@@ -44,7 +44,7 @@ namespace GSlide
 			if (xpos < 0) {
 				try
 				{
-					xpos =  ( ((Control)Program.currentGPane).ClientSize.Width - ContextHandler.messageBackgroundImage.Width ) / 2;
+					xpos =  ( Program.currentGPane.ClientSize.Width - ContextHandler.messageBackgroundImage.Width ) / 2;
 				
 				} catch {
 					xpos = 0;

@@ -97,7 +97,7 @@ namespace GSlide
 			GItem currentItem;
 
 			try {
-				currentItem = (GItem)currentGPane.CurrentGList.currentSelectionObject;
+				currentItem = currentGPane.CurrentGList.currentSelectionObject;
 			}
 			catch {
 				currentItem = null;
@@ -1304,7 +1304,7 @@ namespace GSlide
                         }
                         
                         try {
-                         	addItemObject.body = (String)dictionary["body"].ToString();
+                         	addItemObject.body = dictionary["body"].ToString();
                         } catch {
                         	addItemObject.body = "";
                         }
