@@ -220,8 +220,7 @@ namespace GSlide
                 currentDirectoryPath = targetDirectory;
                 int i = 0;
 				foreach(string fileName in fileEntriesDir){
-					string k = fileName;
-					fileNames.Add(k);
+					fileNames.Add(fileName);
 					
 				}
 				fileNames.Sort();
@@ -239,8 +238,7 @@ namespace GSlide
 					string[] fileEntries = Directory.GetFiles( targetDirectory , Program.filter );
                     i = 0;
 					foreach(string fileName in fileEntries){
-						string k = fileName;
-						fileNames.Add(k);
+						fileNames.Add(fileName);
 						
 					}
 					fileNames.Sort();
