@@ -24,8 +24,8 @@ namespace AlphaImageFactory
                 destinationptr = buffer.GetHdc();
                 sourceptr = sourceGraphics.GetHdc();
                 BlendFunction blend = new BlendFunction();
-                blend.BlendOp = 0;
-                blend.BlendFlags = 0;
+                blend.BlendOp = (byte)BlendOperation.AC_SRC_OVER;
+                blend.BlendFlags = (byte)BlendFlags.Zero;
                 blend.SourceConstantAlpha = (byte)alphaFactor;
                 blend.AlphaFormat = 0x00;
                 AlphaBlend(destinationptr, x, y, bmp.Width, bmp.Height, sourceptr, 0, 0, bmp.Width, bmp.Height, blend);

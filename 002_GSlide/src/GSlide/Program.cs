@@ -1660,8 +1660,8 @@ namespace GSlide
 
 				BlendFunction blendFunction = new BlendFunction();
 
-				blendFunction.BlendOp = 0;
-				blendFunction.BlendFlags = 0;
+				blendFunction.BlendOp = (byte)BlendOperation.AC_SRC_OVER;
+				blendFunction.BlendFlags = (byte)BlendFlags.Zero;
 				blendFunction.SourceConstantAlpha = transp;
 				blendFunction.AlphaFormat = 0;
 				
@@ -1685,8 +1685,8 @@ namespace GSlide
 	
 					BlendFunction blendFunction = new BlendFunction();
 	
-					blendFunction.BlendOp = 0;
-					blendFunction.BlendFlags = 0;
+					blendFunction.BlendOp = (byte)BlendOperation.AC_SRC_OVER;
+					blendFunction.BlendFlags = (byte)BlendFlags.Zero;
 					blendFunction.SourceConstantAlpha = transp;
 					blendFunction.AlphaFormat = 0;
 					
