@@ -11,7 +11,7 @@ namespace GSlide
 	{
 		public string topBarImageName;
 		public Bitmap topBarBufferBitmap;
-		public Hashtable thouchFaces;
+		public Hashtable touchFaces;
 
 		/// <summary>
 		/// The old image is disposed first; if the new file cannot be loaded, the image named by
